@@ -1,0 +1,9 @@
+namespace ZENLELIX.Core.InterProcessCommunication.Entities;
+
+public class ClientConnectedMessage
+{
+    public ClientConnectedMessage()
+    {
+
+    }
+}

@@ -1,0 +1,23 @@
+using System.IO;
+
+namespace ZENLELIX.Core.Utilities.Extensions;
+internal static class DirectoryInfoExtensions
+{
+
+    /// <summary>
+    /// Evaluated once per process when the class is first used.
+    /// </summary>
+    private static string[] systemPaths = new string[]
+    {
+        Environment.GetFolderPath(Environment.SpecialFolder.System),
+        Environment.GetFolderPath(Environment.SpecialFolder.Windows)
+    };
+
+    /// <summary>
+    /// A plain prefix test: for example, a folder named Windows2 next to Windows also counts as a
+    /// system directory.
+    /// </summary>
+    public static bool IsSystemDirectory(this DirectoryInfo directoryInfo) 
+        => systemPaths.Any(sysPath  => directoryInfo.ToString().StartsWith(sysPath,
+                                       StringComparison.OrdinalIgnoreCase));
+}

@@ -1,0 +1,11 @@
+namespace ZENLELIX.Assistant.UI.Models
+{
+    public enum ThemeType
+    {
+        /// <summary>
+        /// Application color themes.
+        /// </summary>
+        Light,
+        Dark
+    }
+}

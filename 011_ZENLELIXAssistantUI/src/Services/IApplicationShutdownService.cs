@@ -1,0 +1,9 @@
+namespace ZENLELIX.Assistant.UI.Services;
+
+public interface IApplicationShutdownService
+{
+    /// <summary>
+    /// Ends the application.
+    /// </summary>
+    void Shutdown();
+}

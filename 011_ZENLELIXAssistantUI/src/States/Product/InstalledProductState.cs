@@ -1,0 +1,21 @@
+namespace ZENLELIX.Assistant.UI.States.Product
+{
+    public enum InstalledProductState
+    {
+        Installed,
+        Uninstalling,
+        FailedToUninstall,
+        Uninstalled,
+        Removed,
+        FailedToLaunch,
+        Launching,
+        Updating,
+        FailedToUpdate,
+        Updated,
+        Blocked,
+        /// <summary>
+        /// Shares its spelling with the trigger of the same name.
+        /// </summary>
+        StaredUpWithCustomUriParameters
+    }
+}

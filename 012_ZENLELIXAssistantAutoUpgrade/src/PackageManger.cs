@@ -1,0 +1,30 @@
+using Windows.Management.Deployment;
+
+namespace ZENLELIX.Assistant.AutoUpgrade;
+
+internal class PackageManger : IPackageManger
+{
+    /// <summary>
+    /// Throws when the process is not running as a packaged app, since Package.Current needs
+    /// package identity.
+    /// </summary>
+    public Version GetCurrentPackageVersion()
+    {
+        return new Version(Windows.ApplicationModel.Package.Current.Id.Version.Major,
+            Windows.ApplicationModel.Package.Current.Id.Version.Minor,
+            Windows.ApplicationModel.Package.Current.Id.Version.Build,
+            Windows.ApplicationModel.Package.Current.Id.Version.Revision);
+    }
+
+    public async Task UpdatePackageAsync(Uri packageUri, IEnumerable<Uri> dependencyPackageUris,
+        DeploymentOptions deploymentOptions)
+    {
+        // The passed dependencies and options are not forwarded: the call always uses default
+        // dependencies and ForceApplicationShutdown.
+        PackageManager packageManager = new();
+        Windows.Foundation.IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> deploymentOperation
+            = packageManager.UpdatePackageAsync(packageUri, default, DeploymentOptions.ForceApplicationShutdown);
+
+        await deploymentOperation;
+    }
+}

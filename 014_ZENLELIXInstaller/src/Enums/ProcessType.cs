@@ -1,0 +1,8 @@
+namespace ZENLELIX.Installer.Enums;
+
+internal enum ProcessType
+{
+    Idle,
+    Uninstalling,
+    Installing
+}

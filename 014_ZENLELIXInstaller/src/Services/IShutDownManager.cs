@@ -1,0 +1,6 @@
+namespace ZENLELIX.Installer.Services;
+
+internal interface IShutDownManager
+{
+    void ShutdownPlanned();
+}

@@ -1,0 +1,8 @@
+namespace ZENLELIX.Assistant.Messaging.Messages;
+
+/// <summary>
+/// Carries no data; recipients react to the message type alone.
+/// </summary>
+public class AutoUpgradeCheckRequest
+{
+}

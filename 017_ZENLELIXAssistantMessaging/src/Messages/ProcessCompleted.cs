@@ -1,0 +1,21 @@
+namespace ZENLELIX.Assistant.Messaging.Messages;
+
+public class ProcessCompleted
+{
+    /// <summary>
+    /// Same shape as ProcessStarted and ProcessFailed, so recipients can match them by
+    /// InstallationProcessId.
+    /// </summary>
+    public ProcessCompleted(string installationProcessId, string productId, string productName, string majorVersion) 
+    {
+		InstallationProcessId = installationProcessId;
+		ProductId = productId;
+		ProductName = productName;
+		MajorVersion = majorVersion; 
+    }
+
+	public string InstallationProcessId { get; }
+	public string ProductId { get; }
+	public string ProductName { get; }
+	public string MajorVersion { get; }
+}

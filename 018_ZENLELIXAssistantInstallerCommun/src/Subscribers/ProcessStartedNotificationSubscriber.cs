@@ -1,0 +1,23 @@
+using ZENLELIX.Assistant.Messaging;
+using ZENLELIX.Assistant.Messaging.Messages;
+using ZENLELIX.Core.InterProcessCommunication.Interfaces;
+
+namespace ZENLELIX.Assistant.Installer.Communication.Subscribers;
+
+/// <summary>
+/// Forwards an installer's start report to the app's internal ProcessStarted channel, tagged with
+/// the connection id it arrived on.
+/// </summary>
+internal class ProcessStartedNotificationSubscriber : IIpcSubscriber<ZENLELIX.Installer.Messages.ProcessStartedNotification>
+{
+    private readonly IPublisher<ProcessStarted> m_installationCompletedPublisher;
+
+    public ProcessStartedNotificationSubscriber(IPublisher<ProcessStarted> _installationCompletedPublisher)
+    {
+        m_installationCompletedPublisher = _installationCompletedPublisher;
+    }
+    public async Task OnMessageReceivedAsync(ZENLELIX.Installer.Messages.ProcessStartedNotification message, string connectionId)
+    {
+        await m_installationCompletedPublisher.PublishAsync(new ProcessStarted(connectionId, message.ProductId, message.ProductName, message.MajorVersion));
+    }
+}
