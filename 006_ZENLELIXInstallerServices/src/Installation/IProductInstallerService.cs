@@ -1,12 +1,10 @@
 using ZENLELIX.Core.Utilities.FileDownloading;
-using ZENLELIX.Core.Utilities.ProcessHelpers;
 using ZENLELIX.Installer.Messages;
 using ZENLELIX.Installer.Native;
 using ZENLELIX.Installer.Services.InstallationSteps.Interfaces;
 using FluentResults;
 using Microsoft.Extensions.Logging;
 
-using static ZENLELIX.Installer.Services.Resources.Resources;
 
 namespace ZENLELIX.Installer.Services.Installation;
 

@@ -15,9 +15,9 @@ internal static class DirectoryInfoExtensions
 
     /// <summary>
     /// A plain prefix test: for example, a folder named Windows2 next to Windows also counts as a
-    /// system directory.
+    /// system directory. A folder the system lacks comes back empty and matches nothing.
     /// </summary>
     public static bool IsSystemDirectory(this DirectoryInfo directoryInfo) 
-        => systemPaths.Any(sysPath  => directoryInfo.ToString().StartsWith(sysPath,
+        => systemPaths.Any(sysPath  => sysPath.Length > 0 && directoryInfo.ToString().StartsWith(sysPath,
                                        StringComparison.OrdinalIgnoreCase));
 }

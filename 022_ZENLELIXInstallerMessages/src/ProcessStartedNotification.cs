@@ -1,0 +1,18 @@
+namespace ZENLELIX.Installer.Messages
+{
+    public class ProcessStartedNotification
+    {
+        public string ProductId { get; set; } = string.Empty;
+        public string ProductName { get; set; } = string.Empty;
+        public string MajorVersion { get; set; } = string.Empty;
+
+        public ProcessStartedNotification(string productId, string productName, string majorVersion)
+        {
+            ProductId = productId;
+            ProductName = productName;
+            MajorVersion = majorVersion;
+        }
+
+        public ProcessStartedNotification() { }
+    }
+}
