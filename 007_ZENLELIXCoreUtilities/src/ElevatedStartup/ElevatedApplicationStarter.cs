@@ -4,7 +4,7 @@ using System.Diagnostics;
 namespace ZENLELIX.Core.Utilities.ElevatedStartup;
 internal class ElevatedApplicationStarter : IElevatedApplicationStarter
 {
-    public async Task<int> StartAsync(string path, string arguments = "", bool hideWindow = true, bool waitForExit = false, bool throwOnNonZeroCode = false)
+    public async Task<int> StartAsync(string path, string arguments = "", bool hideWindow = true, bool waitForExit = false, bool throwOnNonZeroCode = false, bool ignoreElevationIfAlreadyAdmin = false)
     {
         var processInfo = new ProcessStartInfo
         {
@@ -12,7 +12,7 @@ internal class ElevatedApplicationStarter : IElevatedApplicationStarter
             WindowStyle = hideWindow ? ProcessWindowStyle.Hidden : ProcessWindowStyle.Normal,
             Arguments = arguments,
             UseShellExecute = true,
-            Verb = "runas" // Elevate process. Prompt UAC
+            Verb = ignoreElevationIfAlreadyAdmin && Environment.IsPrivilegedProcess ? string.Empty : "runas" // Elevate process. Prompt UAC
         };
         var process = new Process() { StartInfo = processInfo };
         process.Start();

@@ -4,5 +4,5 @@ public interface IElevatedApplicationStarter
     /// <summary>
     /// Returns the exit code only when waitForExit is true, otherwise 0.
     /// </summary>
-    Task<int> StartAsync(string path, string arguments = "", bool hideWindow = true, bool waitForExit = false, bool throwOnNonZeroCode = false);
+    Task<int> StartAsync(string path, string arguments = "", bool hideWindow = true, bool waitForExit = false, bool throwOnNonZeroCode = false, bool ignoreElevationIfAlreadyAdmin = false);
 }

@@ -27,7 +27,7 @@ internal class ProductLevelService(
         var commonLevel = string.Empty;
         var userLevel = string.Empty;
         var applicableLevel = string.Empty;
-        var licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLevelSource.Undefined;
+        var licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLevelSource.None;
 
         // read the common level file if applicable
         if (File.Exists(commonLevelFilePath) &&
@@ -36,7 +36,7 @@ internal class ProductLevelService(
         {
             commonLevel = userLevelText;
             applicableLevel = userLevelText;
-            licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLevelSource.Common;
+            licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLevelSource.System;
         }
 
         if (File.Exists(userLevelFilePath) &&

@@ -19,7 +19,7 @@ internal class ProductLicenseService : ProductLicenseSetterService, IProductLice
 
     /// <summary>
     /// Precedence is user file over common file over defaultLicenseKey; for example common
-    /// "Network" and user "Undefined" give "Network" from Common.
+    /// "Network" and user "Undefined" give "Network" from System.
     /// </summary>
     public async Task<ProductLicenseInfo> ReadProductLicenseAsync(
         string userLicenseFilePath, string commonLicenseFilePath, string defaultLicenseKey)
@@ -28,7 +28,7 @@ internal class ProductLicenseService : ProductLicenseSetterService, IProductLice
         var commonLicense = string.Empty;
         var userLicense = string.Empty;
         var applicableLicense = string.Empty;
-        var licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLicenseSource.Undefined;
+        var licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLicenseSource.None;
 
         // read the common license file if applicable
         if (File.Exists(commonLicenseFilePath) &&
@@ -37,7 +37,7 @@ internal class ProductLicenseService : ProductLicenseSetterService, IProductLice
         {
             commonLicense = userLicenseText;
             applicableLicense = userLicenseText;
-            licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLicenseSource.Common;
+            licenseSource = ZENLELIX.Assistant.Entities.Enums.ProductLicenseSource.System;
         }
 
         if (File.Exists(userLicenseFilePath) &&

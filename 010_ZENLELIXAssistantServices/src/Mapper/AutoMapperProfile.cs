@@ -44,29 +44,29 @@ public class LevelTextLocationResolver : IValueResolver<ZenlelixProductApiModel,
 {
 	/// <summary>
 	/// Keys must match the catalog text exactly, since the default comparer is case-sensitive; for
-	/// example "program data folder" resolves to Undefined.
+	/// example "program data folder" resolves to NotSet.
 	/// </summary>
 	private static readonly Dictionary<string, CommonLevelFileLocation> _levelTextLocationApiData = new()
 	{
-		{ "Application Folder", CommonLevelFileLocation.RegistryLocation },
-		{ "Program Data Folder", CommonLevelFileLocation.PublicUserProfileLocation }
+		{ "Application Folder", CommonLevelFileLocation.ApplicationFolder },
+		{ "Program Data Folder", CommonLevelFileLocation.ProgramDataFolder }
 	};
 
 	public CommonLevelFileLocation Resolve(ZenlelixProductApiModel source, Product destination,
 		CommonLevelFileLocation destMember, ResolutionContext context)
 	{
-		// A missing source or location text, or text not in the table, gives Undefined, which
+		// A missing source or location text, or text not in the table, gives NotSet, which
 		// later produces an empty common level file path.
 		if (source?.LevelTextLocation == null)
 		{
-			return CommonLevelFileLocation.Undefined;
+			return CommonLevelFileLocation.NotSet;
 		}
 
 		var hasMapping = _levelTextLocationApiData.TryGetValue(source.LevelTextLocation, out var value);
 
 		if (!hasMapping)
 		{
-			return CommonLevelFileLocation.Undefined;
+			return CommonLevelFileLocation.NotSet;
 		}
 
 		return value;

@@ -18,12 +18,12 @@ namespace ZENLELIX.Assistant.Auth.Browser
         private readonly Uri proxyUrl;
 
         public string ListenerUrl { get; }
-        public SystemBrowser(ILoopbackListener listener, ISystemBrowserFactory systemBrowserFactory, Uri proxyUrl = default, string listenerUrl = default)
+        public SystemBrowser(ILoopbackListener listener, ISystemBrowserFactory systemBrowserFactory, Uri proxyUri = default, string loopbackListenerPrefix = default)
         {
             this.listener = listener;
             this.systemBrowserFactory = systemBrowserFactory;
-            this.proxyUrl = proxyUrl;
-            ListenerUrl = listenerUrl;
+            this.proxyUrl = proxyUri;
+            ListenerUrl = loopbackListenerPrefix;
         }
 
         public async Task<BrowserResult> InvokeAsync(BrowserOptions options,

@@ -1,6 +1,7 @@
 using FluentResults;
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Results;
+using Result = FluentResults.Result;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -14,6 +14,7 @@ using FluentResults;
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Browser;
 using IdentityModel.OidcClient.Results;
+using Result = FluentResults.Result;
 
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
@@ -89,7 +90,7 @@ public class AuthenticationService : IAuthenticationService
 
         // Result.Try turns an exception from the hosts mapping into a failed result, so a mapping
         // error only falls back to the plain local address and never stops the login.
-        var tryConfigureRedirectUriMapResult = await Result.Try(async () => await redirectUriMapService.TryConfigureRedirectUriMapAsync(redirectUriMapSettings.Value.LocalhostAddress, redirectUriMapSettings.Value.CustomRedirectUri));
+        var tryConfigureRedirectUriMapResult = await Result.Try(async Task<bool> () => await redirectUriMapService.TryConfigureRedirectUriMapAsync(redirectUriMapSettings.Value.LocalhostAddress, redirectUriMapSettings.Value.CustomRedirectUri));
 
         string redirectUri = tryConfigureRedirectUriMapResult.IsSuccess && tryConfigureRedirectUriMapResult.Value
             ? redirectUriMapSettings.Value.CustomRedirectUri
@@ -132,7 +133,7 @@ public class AuthenticationService : IAuthenticationService
 
             // The audience is passed as an extra authorize parameter so the access token is issued
             // for that API.
-            var loginResult = await Result.Try(async () => await client.LoginAsync(new { audience = auth0Options.Value.Audience }, ct));
+            var loginResult = await Result.Try(async Task<LoginResult> () => await client.LoginAsync(new { audience = auth0Options.Value.Audience }, ct));
 
             if (loginResult.IsFailed)
             {
@@ -208,7 +209,7 @@ public class AuthenticationService : IAuthenticationService
 
         // The first argument false means the identity provider is not asked for a federated
         // logout.
-        var logoutResult = await Result.Try(async () => await client.LogoutAsync(false, null, ct));
+        var logoutResult = await Result.Try(async Task<BrowserResultType> () => await client.LogoutAsync(false, null, ct));
 
         if (logoutResult.IsFailed)
         {
@@ -277,7 +278,7 @@ public class AuthenticationService : IAuthenticationService
 
             var client = new Auth0Client(options);
 
-            var refreshTokenResult = await Result.Try(async () => await client.RefreshTokenAsync(refreshToken.Value, ct));
+            var refreshTokenResult = await Result.Try(async Task<RefreshTokenResult> () => await client.RefreshTokenAsync(refreshToken.Value, ct));
 
             // Covers a thrown exception and an error answer from the token endpoint. In both cases
             // the stored token is dropped, so the same refresh is not tried again.

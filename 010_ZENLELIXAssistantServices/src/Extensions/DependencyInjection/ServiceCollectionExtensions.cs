@@ -48,10 +48,10 @@ public static class ServiceCollectionExtensions
     serviceCollection.AddFileProtection();
 
     //ZENLELIX Products
-    serviceCollection.AddSingleton<IAvailableProductsService, AvailableProductsService.AvailableProductsService>();
+    serviceCollection.AddSingleton<IAvailableProductsService, ZenlelixProducts.AvailableProductsService.AvailableProductsService>();
     // Singletons live for the whole application. Any transient services they take, such as the
     // clients, watcher and license services, are captured once and reused for that lifetime.
-    serviceCollection.AddSingleton<IInstalledProductsService, InstalledProductsService.InstalledProductsService>();
+    serviceCollection.AddSingleton<IInstalledProductsService, ZenlelixProducts.InstalledProductsService.InstalledProductsService>();
     serviceCollection.AddSingleton<IProductRegistryFinder, ProductRegistryFinder>();
     // Transient, so each service that resolves it gets its own instance.
     serviceCollection.AddTransient<IUpgradeFinder, UpgradeFinder>();

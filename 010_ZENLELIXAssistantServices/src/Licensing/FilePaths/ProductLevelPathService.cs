@@ -1,4 +1,3 @@
-using ZENLELIX.Assistant.Services.Licensing.FilePaths.Interfaces;
 using ZENLELIX.Core.Utilities.RegistryPathFinding;
 
 
@@ -53,8 +52,8 @@ internal class ProductLevelPathService : IProductLevelPathService
     {
         return commonLevelFileLocation switch
         {
-            ZENLELIX.Assistant.Entities.CommonLevelFileLocation.RegistryLocation => GetCommonRegistryLevelFilePath(productRegistryPath),
-            ZENLELIX.Assistant.Entities.CommonLevelFileLocation.PublicUserProfileLocation => GetCommonProgramDataLevelFilePath(
+            ZENLELIX.Assistant.Entities.CommonLevelFileLocation.ApplicationFolder => GetCommonRegistryLevelFilePath(productRegistryPath),
+            ZENLELIX.Assistant.Entities.CommonLevelFileLocation.ProgramDataFolder => GetCommonProgramDataLevelFilePath(
                 productName, majorVersion),
             _ => string.Empty
         };

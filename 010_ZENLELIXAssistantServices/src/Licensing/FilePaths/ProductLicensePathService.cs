@@ -1,4 +1,3 @@
-using ZENLELIX.Assistant.Services.Licensing.FilePaths.Interfaces;
 
 
 namespace ZENLELIX.Assistant.Services.Licensing.FilePaths;
