@@ -35,7 +35,12 @@ namespace ZENLELIX.Assistant.Auth.PersonalAccessToken
             this.logger = logger;
         }
 
-        public string ValidatedPat { get; private set; }
+        /// <summary>
+        /// Shared by every instance: the service is a typed HTTP client, so the handlers that read
+        /// the token get other instances than the one that validated it.
+        /// </summary>
+        public string ValidatedPat { get => validatedPat; private set => validatedPat = value; }
+        private static string validatedPat;
         /// <summary>
         /// A missing or empty variable is a failed result, not an error. The failure carries the
         /// empty value as its message, so callers should branch on IsFailed rather than read the

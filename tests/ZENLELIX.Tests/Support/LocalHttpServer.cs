@@ -1,10 +1,13 @@
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 
 namespace ZENLELIX.Tests.Support;
 
 /// <summary>
-/// Serves fixed bytes under any path on a free loopback port; 404 for paths outside <see cref="Files"/>.
+/// A loopback HTTP server on a free port: serves <see cref="Files"/> by path, answers other paths
+/// through <see cref="Answer"/> (404 when unset) and keeps every request it saw.
 /// </summary>
 public sealed class LocalHttpServer : IDisposable
 {
@@ -14,7 +17,17 @@ public sealed class LocalHttpServer : IDisposable
 
     public bool SendChunked { get; set; }
 
-    public int Requests { get; private set; }
+    /// <summary>
+    /// Pause between the 16 KB slices of a file, to keep a download running for a while.
+    /// </summary>
+    public TimeSpan SliceDelay { get; set; }
+
+    /// <summary>
+    /// Status code and JSON body for a request outside <see cref="Files"/>.
+    /// </summary>
+    public Func<HttpListenerRequest, (int Status, string Body)>? Answer { get; set; }
+
+    public ConcurrentQueue<(Uri Url, string? Authorization)> Requests { get; } = new();
 
     public string BaseUri { get; }
 
@@ -45,27 +58,43 @@ public sealed class LocalHttpServer : IDisposable
                 return;
             }
 
-            Requests++;
+            var request = context.Request;
+            Requests.Enqueue((request.Url!, request.Headers["Authorization"]));
             var response = context.Response;
-            if (Files.TryGetValue(context.Request.Url!.AbsolutePath, out var body))
+            try
             {
-                response.SendChunked = SendChunked;
-                if (!SendChunked)
+                if (Files.TryGetValue(request.Url!.AbsolutePath, out var body))
                 {
-                    response.ContentLength64 = body.Length;
+                    response.SendChunked = SendChunked;
+                    if (!SendChunked)
+                    {
+                        response.ContentLength64 = body.Length;
+                    }
+                    // Written in slices so the client sees the download progress.
+                    for (var offset = 0; offset < body.Length; offset += 16384)
+                    {
+                        await response.OutputStream.WriteAsync(body.AsMemory(offset, Math.Min(16384, body.Length - offset)));
+                        await response.OutputStream.FlushAsync();
+                        await Task.Delay(SliceDelay);
+                    }
                 }
-                // Written in slices so the client sees the download progress.
-                for (var offset = 0; offset < body.Length; offset += 16384)
+                else if (Answer != null)
                 {
-                    await response.OutputStream.WriteAsync(body.AsMemory(offset, Math.Min(16384, body.Length - offset)));
-                    await response.OutputStream.FlushAsync();
+                    var (status, json) = Answer(request);
+                    response.StatusCode = status;
+                    response.ContentType = "application/json";
+                    await response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(json));
                 }
+                else
+                {
+                    response.StatusCode = 404;
+                }
+                response.Close();
             }
-            else
+            catch (Exception)
             {
-                response.StatusCode = 404;
+                // the client went away
             }
-            response.Close();
         }
     }
 

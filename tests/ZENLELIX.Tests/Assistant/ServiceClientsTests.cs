@@ -1,0 +1,59 @@
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.Extensions.DependencyInjection;
+using ZENLELIX.Assistant.Auth.PersonalAccessToken;
+using ZENLELIX.Assistant.Services.ZenlelixProducts.ProductsServicesClient.Interfaces;
+using ZENLELIX.Tests.Support;
+
+namespace ZENLELIX.Tests.Assistant;
+
+public class ServiceClientsTests
+{
+    private const string Products = """{ "contactName": "Jane", "products": [ { "Item Class": "Tool", "Version": "5", "Minor Version": "5.2" } ] }""";
+
+    private static string? Query(Uri url, string name) => QueryHelpers.ParseQuery(url.Query).TryGetValue(name, out var value) ? value.ToString() : null;
+
+    [Fact]
+    public async Task An_accepted_personal_access_token_goes_with_every_products_request()
+    {
+        using var http = new LocalHttpServer
+        {
+            Answer = request => request.Url!.AbsolutePath switch
+            {
+                "/pat" => (200, Query(request.Url, "pat") == "good" ? """{ "contactName": "Jane" }""" : "{}"),
+                _ => (200, Products),
+            },
+        };
+        using var services = AssistantHost.Build("zenlelix-test-" + Guid.NewGuid().ToString("N"), http.BaseUri);
+        var tokens = services.GetRequiredService<IPersonalAccessTokenService>();
+
+        var accepted = await tokens.GetUserNameByPersonalAccessToken("good");
+        var products = await services.GetRequiredService<IUserProductsServiceClient>().GetAsync();
+        var rejected = await tokens.GetUserNameByPersonalAccessToken("bad");
+        await services.GetRequiredService<IAllProductsServiceClient>().GetAsync();
+
+        Assert.Equal("Jane", accepted.Value);
+        Assert.Equal("Tool", products.Products.Single().ProductName);
+        Assert.True(rejected.IsFailed);
+        var requests = http.Requests.ToList();
+        Assert.Equal(["/pat", "/user-products", "/pat", "/all-products"], requests.Select(r => r.Url.AbsolutePath));
+        Assert.Equal("good", Query(requests[1].Url, "pat"));
+        Assert.StartsWith("Bearer", requests[1].Authorization);
+        Assert.Null(Query(requests[3].Url, "pat"));
+    }
+
+    [Fact]
+    public async Task An_unauthorized_answer_is_retried_once_after_a_silent_login()
+    {
+        var unauthorized = 1;
+        using var http = new LocalHttpServer { Answer = _ => Interlocked.Decrement(ref unauthorized) >= 0 ? (401, "{}") : (200, Products) };
+        using var services = AssistantHost.Build("zenlelix-test-" + Guid.NewGuid().ToString("N"), http.BaseUri);
+        var client = services.GetRequiredService<IUserProductsServiceClient>();
+
+        Assert.Equal("Tool", (await client.GetAsync()).Products.Single().ProductName);
+        Assert.Equal(2, http.Requests.Count);
+
+        unauthorized = 2;
+        await Assert.ThrowsAsync<HttpRequestException>(() => client.GetAsync());
+        Assert.Equal(4, http.Requests.Count);
+    }
+}
