@@ -9,6 +9,7 @@ namespace ZENLELIX.Assistant.Entities.Enums
         None,
         Default,
         User,
-        System
+        System,
+        CloudLicense
     }
 }

@@ -7,7 +7,6 @@ using FluentResults;
 using System.Text.Json;
 using ZENLELIX.Assistant.Entities;
 using ZENLELIX.Assistant.AutoUpgrade;
-using ZENLELIX.Core.Infrastructure.Logging.Definitions;
 
 namespace ZENLELIX.Assistant.UI.Services;
 

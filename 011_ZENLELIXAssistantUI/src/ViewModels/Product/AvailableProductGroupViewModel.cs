@@ -191,7 +191,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         #endregion
 
         #region Handlers
-        WeakReferenceMessenger.Default.Register<Messages_ProcessCompleted, object>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessCompleted>(this, (recipent, message) =>
         {
 
             // A matching process id means the installation belongs to this group's selected
@@ -207,7 +207,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_ProcessFailed, object>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessFailed>(this, (recipent, message) =>
         {
             if (HasProcessId(message.InstallationProcessId))
             {
@@ -222,7 +222,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // When the started process belongs to one of this group's products, that product is
         // selected before ContinueInstallation. This order matters: SetSelectedProduct only
         // changes the selection while the group is idle, and Installing is not idle.
-        WeakReferenceMessenger.Default.Register<Messages_ProcessStarted, object>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessStarted>(this, async (recipent, message) =>
         {
             if (TryGetProductByProcessId(message.InstallationProcessId, out var productModel))
             {
@@ -237,7 +237,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_RegistryChanged, object>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_RegistryChanged>(this, (recipent, message) =>
         {
             if (Product == null || message.Product.ProductName != Product.Name || message.Product.MajorVersion != Product.MajorVersion)
             {
@@ -293,7 +293,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // ResetStaredUpWithCustomUriParameters is permitted only from
         // StartedUpWithCustomUriParameters. When no product matches, or the trigger cannot fire,
         // the group leaves that state if it is in it.
-        WeakReferenceMessenger.Default.Register<Messages_AnotherInstanceStartedUpWithCustomUriParameters, object>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_AnotherInstanceStartedUpWithCustomUriParameters>(this, async (recipent, message) =>
         {
             if (Products.FirstOrDefault(product => product.Version == message.ProductVersion && product.Name == message.ProductName) is { } productModel
                 && _stateMachine.TryChangeState(AvailableProductTrigger.StaredUpWithCustomUriParameters))

@@ -7,19 +7,16 @@ using System.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using ZENLELIX.Assistant.Entities;
 using ZENLELIX.Assistant.Messaging.Messages;
-using ZENLELIX.Assistant.RuntimeSettings.UI.Views;
 using ZENLELIX.Assistant.Services.ZenlelixProducts;
 using ZENLELIX.Assistant.Services.ZenlelixProducts.InstalledProductsService;
 using ZENLELIX.Assistant.UI.ViewModels.Product;
 using ZENLELIX.Assistant.UI.Views;
-using ZENLELIX.Assistant.UI.Views.Products;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using ZENLELIX.Assistant.UI.Extensions;
 using ZENLELIX.Assistant.UI.Messages;
 using ZENLELIX.Assistant.UI.States.Products;
 using ZENLELIX.Assistant.UI.Services;
-using ZenlelixAssistantNativeInterOp;
 using ZENLELIX.Assistant.Installer.Communication.Utilities.Interfaces;
 
 namespace ZENLELIX.Assistant.UI.ViewModels.Products

@@ -103,12 +103,12 @@ public abstract partial class ProductsViewModelBase<T> : ObservableObject where 
     /// A failed result leads to DataFetchFailed and an empty list to NoDataFetched; neither touches
     /// Products.
     /// </summary>
-    protected abstract Task<Result<List<Product>>> GetProducts();
+    protected abstract Task<Result<List<Entities.Product>>> GetProducts();
     /// <summary>
     /// Called on the UI thread right after Products is cleared; implementations are expected to
     /// fill Products.
     /// </summary>
-    protected abstract void InitializeProductViewModels(List<Product> products);
+    protected abstract void InitializeProductViewModels(List<Entities.Product> products);
 
     private async Task GetProductsInternalAsync()
     {
