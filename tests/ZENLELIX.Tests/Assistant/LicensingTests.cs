@@ -1,6 +1,8 @@
 using Microsoft.Extensions.DependencyInjection;
 using ZENLELIX.Assistant.Entities.Enums;
+using ZENLELIX.Assistant.Entities;
 using ZENLELIX.Assistant.Services.Licensing;
+using ZENLELIX.Assistant.Services.Licensing.FilePaths;
 using ZENLELIX.Tests.Support;
 
 namespace ZENLELIX.Tests.Assistant;
@@ -59,5 +61,15 @@ public class LicensingTests
 
         Assert.Equal("Advanced", (await levels.ReadProductLevelAsync(levelPath, FileWith("none", null))).ApplicableLevel);
         Assert.Equal("Network", (await licenses.ReadProductLicenseAsync(licensePath, FileWith("none", null), "Cloud")).ApplicableLicenseType);
+    }
+
+    [Fact]
+    public void Common_level_file_follows_the_catalogue_location()
+    {
+        var paths = _services.GetRequiredService<IProductLevelPathService>();
+
+        Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Engineering", "Tool 5", "Level.txt"),
+            paths.GetCommonLevelFilePath("Tool", "5", "SOFTWARE\\Tool", CommonLevelFileLocation.ProgramDataFolder));
+        Assert.Equal(string.Empty, paths.GetCommonLevelFilePath("Tool", "5", "SOFTWARE\\Tool", CommonLevelFileLocation.NotSet));
     }
 }

@@ -1,6 +1,10 @@
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using ZENLELIX.Assistant.Auth.PersonalAccessToken;
+using ZENLELIX.Assistant.Settings;
+using ZENLELIX.Assistant.Utilities.Extensions;
 using ZENLELIX.Assistant.Services.ZenlelixProducts.ProductsServicesClient.Interfaces;
 using ZENLELIX.Tests.Support;
 
@@ -55,5 +59,27 @@ public class ServiceClientsTests
         unauthorized = 2;
         await Assert.ThrowsAsync<HttpRequestException>(() => client.GetAsync());
         Assert.Equal(4, http.Requests.Count);
+    }
+
+    private sealed class Lines : ILogger<HttpClientConfidentialLogger>
+    {
+        public List<string> Written { get; } = new();
+        public IDisposable? BeginScope<TState>(TState state) where TState : notnull => null;
+        public bool IsEnabled(LogLevel logLevel) => true;
+        public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception? exception, Func<TState, Exception?, string> formatter) => Written.Add(formatter(state, exception));
+    }
+
+    [Fact]
+    public void Request_logs_mask_the_confidential_parameters_only()
+    {
+        var lines = new Lines();
+        var logger = new HttpClientConfidentialLogger(lines, Options.Create(new HttpConfidentialClientLoggerSettings { ConfidentialUriParameters = ["pat", "at"] }));
+
+        logger.LogRequestStart(new HttpRequestMessage(HttpMethod.Get, "http://localhost/products?pat=secret-pat&at=secret-token&page=2"));
+
+        var line = Assert.Single(lines.Written);
+        Assert.DoesNotContain("secret", line);
+        Assert.Contains("pat=***", line);
+        Assert.Contains("page=2", line);
     }
 }
