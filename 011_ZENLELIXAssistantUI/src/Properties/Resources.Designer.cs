@@ -2,7 +2,7 @@ namespace ZENLELIX.Assistant.UI.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -33,14 +33,14 @@ namespace ZENLELIX.Assistant.UI.Properties {
             }
         }
 
-        internal static byte[] zenlelix_welcome_image {
+        public static byte[] zenlelix_welcome_image {
             get {
                 object obj = ResourceManager.GetObject("zenlelix-welcome-image", resourceCulture);
                 return ((byte[])(obj));
             }
         }
 
-        internal static byte[] favicon {
+        public static byte[] favicon {
             get {
                 object obj = ResourceManager.GetObject("favicon", resourceCulture);
                 return ((byte[])(obj));
