@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using ZENLELIX.Assistant.Auth.Extensions;
+using ZENLELIX.Assistant.AutoUpgrade.Extensions.DependencyInjection;
 using ZENLELIX.Assistant.Installer.Communication.Extensions;
 using ZENLELIX.Assistant.Instances.Communication.Extensions;
 using ZENLELIX.Assistant.Messaging.Extensions;
@@ -24,10 +25,13 @@ public static class AssistantHost
         public int ThemeType { get; set; }
     }
 
-    public static ServiceProvider Build(string pipeName, string serviceBaseUri = "http://localhost:1/", Action<IServiceCollection>? replace = null)
+    public static ServiceProvider Build(string pipeName, string serviceBaseUri = "http://localhost:1/", Action<IServiceCollection>? replace = null,
+        Dictionary<string, string?>? settings = null)
     {
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
+            ["AutoUpgradeServiceClientSettings:BaseUri"] = serviceBaseUri + "auto-upgrade",
+            ["AutoUpgradeServiceClientSettings:TimeoutSeconds"] = "30",
             ["IpcServerSettings:PipeName"] = pipeName,
             ["IpcServerSettings:WaitForClientConnectS"] = "30",
             ["ApplicationTelemetryConfiguration:ApplicationDirectoryName"] = "ZENLELIX",
@@ -42,7 +46,7 @@ public static class AssistantHost
             ["HttpConfidentialClientLoggerSettings:ConfidentialUriParameters:0"] = "pat",
             ["HttpConfidentialClientLoggerSettings:ConfidentialUriParameters:1"] = "at",
             ["HttpRetryStrategyOptions:Delay"] = "00:00:00.100",
-        }).Build();
+        }).AddInMemoryCollection(settings ?? []).Build();
 
         var services = new ServiceCollection();
         services.AddLogging();
@@ -51,6 +55,7 @@ public static class AssistantHost
         services.AddApplicationInsights(configuration);
         services
             .AddAssistantInfrastructureServices()
+            .AddAssistantAutoUpgrade()
             .AddAssistantMessaging()
             .AddAuth()
             .AddInstallerCommunication(c => c.PipeName = configuration.GetSection(nameof(IpcServerSettings)).Get<IpcServerSettings>()!.PipeName)
