@@ -115,19 +115,11 @@ public class PipeClient<T> : IAsyncDisposable
 
     private async Task RunAsync(PipeConnection<T> connection, CancellationToken ct)
     {
-        try
-        {
-            Connected?.Invoke(this, new ConnectionEventArgs<T>(connection));
-            await connection.ReadLoopAsync(
-                message => MessageReceived?.Invoke(this, new ConnectionMessageEventArgs<T>(connection, message)),
-                e => ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e)),
-                ct).ConfigureAwait(false);
-        }
-        catch (Exception e)
-        {
-            // a Connected handler threw
-            ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e));
-        }
+        await connection.ReadLoopAsync(
+            () => Connected?.Invoke(this, new ConnectionEventArgs<T>(connection)),
+            message => MessageReceived?.Invoke(this, new ConnectionMessageEventArgs<T>(connection, message)),
+            e => ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e)),
+            ct).ConfigureAwait(false);
 
         CancellationTokenSource? cts;
         lock (_gate)

@@ -37,11 +37,23 @@ public class PipeConnection<T>
     }
 
     /// <summary>
-    /// Reads messages until the pipe closes, handing each one to <paramref name="onMessage"/> in order.
-    /// Disconnects and cancellation end the loop quietly; any other exception goes to <paramref name="onError"/>.
+    /// Calls <paramref name="onConnected"/>, then reads messages until the pipe closes, handing each
+    /// one to <paramref name="onMessage"/> in order. Disconnects and cancellation end the loop quietly;
+    /// any other exception, including one from <paramref name="onConnected"/> (which skips the
+    /// reading), goes to <paramref name="onError"/>.
     /// </summary>
-    internal async Task ReadLoopAsync(Action<T?> onMessage, Action<Exception> onError, CancellationToken ct)
+    internal async Task ReadLoopAsync(Action onConnected, Action<T?> onMessage, Action<Exception> onError, CancellationToken ct)
     {
+        try
+        {
+            onConnected();
+        }
+        catch (Exception e)
+        {
+            onError(e);
+            return;
+        }
+
         try
         {
             while (!ct.IsCancellationRequested)

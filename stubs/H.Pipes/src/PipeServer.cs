@@ -150,16 +150,11 @@ public class PipeServer<T> : IAsyncDisposable
     {
         try
         {
-            ClientConnected?.Invoke(this, new ConnectionEventArgs<T>(connection));
             await connection.ReadLoopAsync(
+                () => ClientConnected?.Invoke(this, new ConnectionEventArgs<T>(connection)),
                 message => MessageReceived?.Invoke(this, new ConnectionMessageEventArgs<T>(connection, message)),
                 e => ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e)),
                 ct).ConfigureAwait(false);
-        }
-        catch (Exception e)
-        {
-            // a ClientConnected handler threw
-            ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e));
         }
         finally
         {

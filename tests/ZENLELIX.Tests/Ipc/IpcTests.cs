@@ -60,11 +60,7 @@ public class IpcTests
 
         // The server finds the leaving client by its connection and forgets only that id.
         await clientB.DisposeAsync();
-        var deadline = DateTime.UtcNow + Timeout;
-        while (server.Server.IsClientConnected("b") && DateTime.UtcNow < deadline)
-        {
-            await Task.Delay(50);
-        }
+        await Poll.UntilAsync(() => !server.Server.IsClientConnected("b"), Timeout);
         Assert.Equal(["a"], server.Server.ConnectedClients);
     }
 

@@ -7,7 +7,6 @@ using ZENLELIX.Assistant.Instances.Communication.Extensions;
 using ZENLELIX.Assistant.Messaging.Extensions;
 using ZENLELIX.Assistant.RuntimeSettings;
 using ZENLELIX.Assistant.Services.Extensions.DependencyInjection;
-using ZENLELIX.Assistant.Settings;
 using ZENLELIX.Assistant.Settings.Extensions.DependencyInjection;
 using ZENLELIX.Core.Infrastructure.Extensions;
 
@@ -58,10 +57,10 @@ public static class AssistantHost
             .AddAssistantAutoUpgrade()
             .AddAssistantMessaging()
             .AddAuth()
-            .AddInstallerCommunication(c => c.PipeName = configuration.GetSection(nameof(IpcServerSettings)).Get<IpcServerSettings>()!.PipeName)
+            .AddInstallerCommunication(c => c.PipeName = pipeName)
             .AddZenlelixAssistantInternalCommunicationClient(c =>
             {
-                c.PipeName = configuration.GetSection(nameof(IpcServerSettings)).Get<IpcServerSettings>()!.PipeName;
+                c.PipeName = pipeName;
                 c.AutoReconnect = false;
             });
         services.AddSingleton<IRuntimeSettingsService, RuntimeSettingsService>();

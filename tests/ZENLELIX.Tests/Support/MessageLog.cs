@@ -29,12 +29,24 @@ public class MessageLog
 
     public async Task<List<object>> WaitForAsync(Func<List<object>, bool> condition, TimeSpan timeout)
     {
+        await Poll.UntilAsync(() => condition(Messages), timeout);
+        return Messages;
+    }
+}
+
+public static class Poll
+{
+    /// <summary>
+    /// Waits until <paramref name="condition"/> holds or <paramref name="timeout"/> has passed;
+    /// the caller asserts what it expects afterwards.
+    /// </summary>
+    public static async Task UntilAsync(Func<bool> condition, TimeSpan timeout)
+    {
         var deadline = DateTime.UtcNow + timeout;
-        while (!condition(Messages) && DateTime.UtcNow < deadline)
+        while (!condition() && DateTime.UtcNow < deadline)
         {
             await Task.Delay(50);
         }
-        return Messages;
     }
 }
 

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using ZENLELIX.Core.Utilities.Progress;
+using ZENLELIX.Tests.Support;
 
 namespace ZENLELIX.Tests.Utilities;
 
@@ -17,11 +18,7 @@ public class ChangeOnlyProgressTests
         }
 
         // Reports are posted to the thread pool, so they may arrive in any order.
-        var deadline = DateTime.UtcNow.AddSeconds(10);
-        while (received.Count < 4 && DateTime.UtcNow < deadline)
-        {
-            await Task.Delay(20);
-        }
+        await Poll.UntilAsync(() => received.Count >= 4, TimeSpan.FromSeconds(10));
         await Task.Delay(100);
         Assert.Equal([0, 5, 5, 9], received.Order());
     }
