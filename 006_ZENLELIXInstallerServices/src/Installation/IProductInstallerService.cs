@@ -5,7 +5,6 @@ using ZENLELIX.Installer.Services.InstallationSteps.Interfaces;
 using FluentResults;
 using Microsoft.Extensions.Logging;
 
-
 namespace ZENLELIX.Installer.Services.Installation;
 
 public interface IProductInstallerService

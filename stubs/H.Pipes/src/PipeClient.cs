@@ -12,22 +12,22 @@ namespace H.Pipes;
 /// </summary>
 public class PipeClient<T> : IAsyncDisposable
 {
-    private const int ConnectTimeoutMs = 5000;
-
     private readonly string _pipeName;
     private readonly string _serverName;
-    private readonly IFormatter _formatter;
+    private readonly TimeSpan _reconnectionInterval;
+    private readonly NewtonsoftJsonFormatter _formatter;
     private readonly object _gate = new();
     private PipeConnection<T>? _connection;
     private CancellationTokenSource? _cts;
     private Task? _readLoop;
     private volatile bool _isConnecting;
 
-    /// <param name="reconnectionInterval">Accepted for signature compatibility; this stand-in does not reconnect on its own.</param>
-    public PipeClient(string pipeName, string serverName = ".", TimeSpan? reconnectionInterval = null, IFormatter? formatter = null)
+    /// <param name="reconnectionInterval">The pause between two connection attempts in <see cref="ConnectAsync"/>.</param>
+    public PipeClient(string pipeName, string serverName = ".", TimeSpan? reconnectionInterval = null, NewtonsoftJsonFormatter? formatter = null)
     {
         _pipeName = pipeName;
         _serverName = serverName;
+        _reconnectionInterval = reconnectionInterval ?? TimeSpan.FromMilliseconds(100);
         _formatter = formatter ?? new NewtonsoftJsonFormatter();
     }
 
@@ -40,7 +40,10 @@ public class PipeClient<T> : IAsyncDisposable
 
     public bool IsConnecting => _isConnecting;
 
-    /// <summary>Connects once; throws (e.g. <see cref="TimeoutException"/>) if no server answers within a few seconds.</summary>
+    /// <summary>
+    /// Waits for the server, trying again after each reconnection interval, until it answers or
+    /// <paramref name="ct"/> is cancelled.
+    /// </summary>
     public async Task ConnectAsync(CancellationToken ct = default)
     {
         if (IsConnected)
@@ -49,15 +52,25 @@ public class PipeClient<T> : IAsyncDisposable
         }
 
         _isConnecting = true;
-        var stream = new NamedPipeClientStream(_serverName, _pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+        NamedPipeClientStream stream;
         try
         {
-            await stream.ConnectAsync(ConnectTimeoutMs, ct).ConfigureAwait(false);
-        }
-        catch
-        {
-            await stream.DisposeAsync().ConfigureAwait(false);
-            throw;
+            while (true)
+            {
+                stream = new NamedPipeClientStream(_serverName, _pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+                try
+                {
+                    // One attempt: a timeout of 0 tries once and throws TimeoutException if no server is listening.
+                    await stream.ConnectAsync(0, ct).ConfigureAwait(false);
+                    break;
+                }
+                catch
+                {
+                    await stream.DisposeAsync().ConfigureAwait(false);
+                    ct.ThrowIfCancellationRequested();
+                }
+                await Task.Delay(_reconnectionInterval, ct).ConfigureAwait(false);
+            }
         }
         finally
         {
@@ -72,6 +85,8 @@ public class PipeClient<T> : IAsyncDisposable
             _cts = cts;
             _readLoop = Task.Run(() => RunAsync(connection, cts.Token), CancellationToken.None);
         }
+        // Raised before ConnectAsync returns, so what its handlers write goes out before the caller's messages.
+        Connected?.Invoke(this, new ConnectionEventArgs<T>(connection));
     }
 
     public async Task DisconnectAsync(CancellationToken ct = default)
@@ -116,7 +131,7 @@ public class PipeClient<T> : IAsyncDisposable
     private async Task RunAsync(PipeConnection<T> connection, CancellationToken ct)
     {
         await connection.ReadLoopAsync(
-            () => Connected?.Invoke(this, new ConnectionEventArgs<T>(connection)),
+            () => { },
             message => MessageReceived?.Invoke(this, new ConnectionMessageEventArgs<T>(connection, message)),
             e => ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e)),
             ct).ConfigureAwait(false);

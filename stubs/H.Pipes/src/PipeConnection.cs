@@ -10,10 +10,10 @@ namespace H.Pipes;
 public class PipeConnection<T>
 {
     private readonly PipeStream _stream;
-    private readonly IFormatter _formatter;
+    private readonly NewtonsoftJsonFormatter _formatter;
     private readonly SemaphoreSlim _writeLock = new(1, 1);
 
-    internal PipeConnection(string pipeName, PipeStream stream, IFormatter formatter)
+    internal PipeConnection(string pipeName, PipeStream stream, NewtonsoftJsonFormatter formatter)
     {
         PipeName = pipeName;
         _stream = stream;

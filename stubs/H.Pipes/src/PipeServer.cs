@@ -11,14 +11,13 @@ namespace H.Pipes;
 public class PipeServer<T> : IAsyncDisposable
 {
     private readonly string _pipeName;
-    private readonly IFormatter _formatter;
+    private readonly NewtonsoftJsonFormatter _formatter;
     private readonly ConcurrentDictionary<string, PipeConnection<T>> _connections = new();
-    private readonly ConcurrentDictionary<PipeConnection<T>, Task> _connectionTasks = new();
     private CancellationTokenSource? _cts;
     private Task? _acceptLoop;
     private long _connectionCounter;
 
-    public PipeServer(string pipeName, IFormatter? formatter = null)
+    public PipeServer(string pipeName, NewtonsoftJsonFormatter? formatter = null)
     {
         _pipeName = pipeName;
         _formatter = formatter ?? new NewtonsoftJsonFormatter();
@@ -60,7 +59,6 @@ public class PipeServer<T> : IAsyncDisposable
             {
                 connection.Close();
             }
-            await Task.WhenAll(_connectionTasks.Values).WaitAsync(ct).ConfigureAwait(false);
         }
         finally
         {
@@ -100,49 +98,20 @@ public class PipeServer<T> : IAsyncDisposable
             {
                 await listener.WaitForConnectionAsync(ct).ConfigureAwait(false);
             }
-            catch (Exception e)
+            catch
             {
+                // StopAsync cancelled the wait (any other failure ends the loop too)
                 await listener.DisposeAsync().ConfigureAwait(false);
-                if (ct.IsCancellationRequested)
-                {
-                    return;
-                }
-                ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e));
-                if (!TryCreateListener(out listener))
-                {
-                    return;
-                }
-                continue;
+                return;
             }
 
             var connection = new PipeConnection<T>(
                 $"{_pipeName}_{Interlocked.Increment(ref _connectionCounter)}", listener, _formatter);
             _connections[connection.PipeName] = connection;
-            // Registered before it starts, so its own cleanup always finds the entry it removes.
-            var run = new Task<Task>(() => RunConnectionAsync(connection, ct));
-            _connectionTasks[connection] = run.Unwrap();
-            run.Start(TaskScheduler.Default);
+            _ = Task.Run(() => RunConnectionAsync(connection, ct), CancellationToken.None);
 
             // Keep another instance waiting for the next client.
-            if (!TryCreateListener(out listener))
-            {
-                return;
-            }
-        }
-    }
-
-    private bool TryCreateListener(out NamedPipeServerStream listener)
-    {
-        try
-        {
             listener = CreateListener();
-            return true;
-        }
-        catch (Exception e)
-        {
-            listener = null!;
-            ExceptionOccurred?.Invoke(this, new ExceptionEventArgs(e));
-            return false;
         }
     }
 
@@ -159,7 +128,6 @@ public class PipeServer<T> : IAsyncDisposable
         finally
         {
             _connections.TryRemove(connection.PipeName, out _);
-            _connectionTasks.TryRemove(connection, out _);
             connection.Close();
             ClientDisconnected?.Invoke(this, new ConnectionEventArgs<T>(connection));
         }

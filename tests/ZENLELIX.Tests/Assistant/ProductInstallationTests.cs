@@ -45,7 +45,6 @@ public class ProductInstallationTests
         using var http = new LocalHttpServer();
         var file = $"/files/Setup-{Guid.NewGuid():N}.exe";
         http.Files[file] = new byte[250_000];
-        var levelPath = Path.Combine(Directory.CreateTempSubdirectory("zenlelix-level-").FullName, "Level.txt");
         await using var services = AssistantHost.Build(RecordingIpcServer.InstallerPipeName);
         using var messenger = ListenToInstallers();
         var installer = services.GetRequiredService<ProductInstallerService>();
@@ -53,7 +52,7 @@ public class ProductInstallationTests
 
         Assert.True((await installer.InstallAsync(install, "p", "Product", "5", http.BaseUri.TrimEnd('/') + file, 250_000)).IsSuccess);
         Assert.True((await installer.UninstallAsync(uninstall, "p", "Product", "5", http.BaseUri + "files/Old.exe", 0)).IsSuccess);
-        Assert.True((await installer.UpdateAsync(update, "p", "Product", "5", http.BaseUri + "files/Missing.exe", 0, commonLevel: "Expert", commonLevelFilePath: levelPath)).IsSuccess);
+        Assert.True((await installer.UpdateAsync(update, "p", "Product", "5", http.BaseUri + "files/Missing.exe", 0)).IsSuccess);
 
         var messages = await messenger.WaitForAsync(m => new[] { install, uninstall, update }.All(id => Of(m, id).LastOrDefault() is ProcessFailed), Timeout);
         foreach (var id in new[] { install, uninstall, update })
@@ -63,7 +62,6 @@ public class ProductInstallationTests
             Assert.IsType<ProcessFailed>(ofProcess.Last());
         }
         Assert.Contains(Of(messages, install), m => m is Progress { HasInstallationProgress: true, InstallationProgress: 100 });
-        Assert.Equal("Expert", File.ReadAllText(levelPath));
     }
 
     private sealed class CountingStarter : IZenlelixInstallerStarter

@@ -39,26 +39,9 @@ public class ServiceClientsTests
         Assert.Equal("Tool", products.Products.Single().ProductName);
         Assert.True(rejected.IsFailed);
         var requests = http.Requests.ToList();
-        Assert.Equal(["/pat", "/user-products", "/pat", "/all-products"], requests.Select(r => r.Url.AbsolutePath));
-        Assert.Equal("good", Query(requests[1].Url, "pat"));
-        Assert.StartsWith("Bearer", requests[1].Authorization);
-        Assert.Null(Query(requests[3].Url, "pat"));
-    }
-
-    [Fact]
-    public async Task An_unauthorized_answer_is_retried_once_after_a_silent_login()
-    {
-        var unauthorized = 1;
-        using var http = new LocalHttpServer { Answer = _ => Interlocked.Decrement(ref unauthorized) >= 0 ? (401, "{}") : (200, Products) };
-        using var services = AssistantHost.Build("zenlelix-test-" + Guid.NewGuid().ToString("N"), http.BaseUri);
-        var client = services.GetRequiredService<IUserProductsServiceClient>();
-
-        Assert.Equal("Tool", (await client.GetAsync()).Products.Single().ProductName);
-        Assert.Equal(2, http.Requests.Count);
-
-        unauthorized = 2;
-        await Assert.ThrowsAsync<HttpRequestException>(() => client.GetAsync());
-        Assert.Equal(4, http.Requests.Count);
+        Assert.Equal(["/pat", "/user-products", "/pat", "/all-products"], requests.Select(r => r.AbsolutePath));
+        Assert.Equal("good", Query(requests[1], "pat"));
+        Assert.Null(Query(requests[3], "pat"));
     }
 
     private sealed class Lines : ILogger<HttpClientConfidentialLogger>

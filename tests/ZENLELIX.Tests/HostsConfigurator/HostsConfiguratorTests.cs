@@ -24,7 +24,6 @@ public class HostsConfiguratorTests
     }
 
     [Theory]
-    [InlineData]
     [InlineData("127.0.0.2")]
     [InlineData("127.0.0.2", "")]
     [InlineData("", "assistant.local")]

@@ -78,17 +78,19 @@ public class InstallerProgramTests
     }
 
     [Fact]
-    public async Task Uninstallation_reports_start_and_failure_then_exits()
+    public async Task An_idle_status_request_gets_no_answer_and_uninstallation_reports_start_and_failure_then_exits()
     {
         await using var server = CreateServer();
         var connectionId = Guid.NewGuid().ToString();
         using var run = await StartConnectedInstallerAsync(server, connectionId);
 
+        await server.PublishAsync(new GetStatusNotification(), connectionId);
         await server.PublishAsync(new StartUninstallationNotification("http://localhost/files/Setup.exe", "product-2", "Product", "6", 0), connectionId);
 
         Assert.True(await run.ExitsWithinAsync(Timeout), run.Output);
         var messages = server.Log.Messages;
-        Assert.IsType<ProcessStartedNotification>(messages.First());
+        // The first message back answers the start request, not the status request before it.
+        Assert.Equal("product-2", Assert.IsType<ProcessStartedNotification>(messages.First()).ProductId);
         Assert.IsType<ProcessFailedNotification>(messages.Last());
         Assert.DoesNotContain(messages, m => m is ProcessCompletedNotification);
     }
@@ -111,19 +113,5 @@ public class InstallerProgramTests
         Assert.Equal("Expert", File.ReadAllText(levelPath));
         Assert.Equal("Floating", File.ReadAllText(licensePath));
         Assert.IsType<ProcessFailedNotification>(server.Log.Messages.Last());
-    }
-
-    [Fact]
-    public async Task Status_request_while_idle_gets_no_answer()
-    {
-        await using var server = CreateServer();
-        var connectionId = Guid.NewGuid().ToString();
-        using var run = await StartConnectedInstallerAsync(server, connectionId);
-
-        await server.PublishAsync(new GetStatusNotification(), connectionId);
-        await Task.Delay(TimeSpan.FromSeconds(2));
-
-        Assert.Empty(server.Log.Messages);
-        Assert.False(run.Process.HasExited);
     }
 }

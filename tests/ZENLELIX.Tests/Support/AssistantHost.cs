@@ -41,7 +41,6 @@ public static class AssistantHost
             ["AllProductsServiceClientSettings:TimeoutSeconds"] = "30",
             ["PersonalAccessTokenServiceClientSettings:BaseUri"] = serviceBaseUri + "pat",
             ["PersonalAccessTokenServiceClientSettings:TimeoutSeconds"] = "30",
-            ["ApplicationFileNamesSettings:ProxySettingsFilePath"] = Path.Combine(Path.GetTempPath(), "zenlelix-no-proxy-settings"),
             ["HttpConfidentialClientLoggerSettings:ConfidentialUriParameters:0"] = "pat",
             ["HttpConfidentialClientLoggerSettings:ConfidentialUriParameters:1"] = "at",
             ["HttpRetryStrategyOptions:Delay"] = "00:00:00.100",

@@ -27,7 +27,7 @@ public sealed class LocalHttpServer : IDisposable
     /// </summary>
     public Func<HttpListenerRequest, (int Status, string Body)>? Answer { get; set; }
 
-    public ConcurrentQueue<(Uri Url, string? Authorization)> Requests { get; } = new();
+    public ConcurrentQueue<Uri> Requests { get; } = new();
 
     public string BaseUri { get; }
 
@@ -59,7 +59,7 @@ public sealed class LocalHttpServer : IDisposable
             }
 
             var request = context.Request;
-            Requests.Enqueue((request.Url!, request.Headers["Authorization"]));
+            Requests.Enqueue(request.Url!);
             var response = context.Response;
             try
             {

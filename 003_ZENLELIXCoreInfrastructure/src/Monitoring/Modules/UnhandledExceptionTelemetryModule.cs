@@ -20,12 +20,12 @@ public class UnhandledExceptionTelemetryModule : ITelemetryModule
 
     private void OnUnhandledException(object sender, UnhandledExceptionEventArgs args)
     {
-        if (_telemetryClient == null || args.ExceptionObject is not Exception exception)
+        if (args.ExceptionObject is not Exception exception)
         {
             return;
         }
 
-        _telemetryClient.TrackException(new ExceptionTelemetry(exception) { SeverityLevel = SeverityLevel.Critical });
+        _telemetryClient!.TrackException(new ExceptionTelemetry(exception) { SeverityLevel = SeverityLevel.Critical });
         _telemetryClient.Flush();
     }
 }

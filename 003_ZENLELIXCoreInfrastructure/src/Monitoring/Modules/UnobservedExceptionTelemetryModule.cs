@@ -19,6 +19,6 @@ public class UnobservedExceptionTelemetryModule : ITelemetryModule
 
     private void OnUnobservedTaskException(object? sender, UnobservedTaskExceptionEventArgs args)
     {
-        _telemetryClient?.TrackException(new ExceptionTelemetry(args.Exception) { SeverityLevel = SeverityLevel.Error });
+        _telemetryClient!.TrackException(new ExceptionTelemetry(args.Exception) { SeverityLevel = SeverityLevel.Error });
     }
 }

@@ -93,8 +93,7 @@ public static class ServiceCollectionExtensions
                 {
                   // Handlers wrap in the order they are added, with the first one outermost. A
                   // request passes the Auth0 id handler, then the access token handler, then the
-                  // personal access token handler, then the authorization handler (which retries
-                  // once after a silent login on 401) before it reaches the network.
+                  // personal access token handler before it reaches the network.
                   return serviceProvider.GetRequiredService<Auth0IdParameterClientHandler>();
                 })
                 .AddHttpMessageHandler(serviceProvider =>
@@ -105,7 +104,6 @@ public static class ServiceCollectionExtensions
                 {
                   return serviceProvider.GetRequiredService<PersonalAccessTokenParameterClientHandler>();
                 })
-                .AddHttpMessageHandler<AuthorizationClientHandler>()
                 .AddRetryPolicy();
 
     // Same pipeline as the user client, but bound to AllProductsServiceClientSettings. Keep the
@@ -131,7 +129,6 @@ public static class ServiceCollectionExtensions
                      {
                        return serviceProvider.GetRequiredService<PersonalAccessTokenParameterClientHandler>();
                      })
-                     .AddHttpMessageHandler<AuthorizationClientHandler>()
                      .AddRetryPolicy();
 
     // Messaging

@@ -1,5 +1,3 @@
-
-
 namespace ZENLELIX.Assistant.Services.Licensing.FilePaths;
 
 /// <summary>

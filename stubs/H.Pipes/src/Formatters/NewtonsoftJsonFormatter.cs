@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 namespace H.Formatters;
 
 /// <summary>UTF-8 JSON formatter based on Newtonsoft.Json.</summary>
-public class NewtonsoftJsonFormatter : IFormatter
+public class NewtonsoftJsonFormatter
 {
     public byte[] Serialize<T>(T value) => Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value));
 

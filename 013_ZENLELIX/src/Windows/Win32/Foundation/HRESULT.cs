@@ -6,6 +6,4 @@ namespace Windows.Win32.Foundation;
 internal readonly struct HRESULT
 {
     internal readonly int Value;
-
-    internal HRESULT(int value) => Value = value;
 }

@@ -6,6 +6,4 @@ namespace Windows.Win32.Foundation;
 internal readonly struct BOOL
 {
     internal readonly int Value;
-
-    internal BOOL(int value) => Value = value;
 }

@@ -6,6 +6,4 @@ namespace Windows.Win32.Foundation;
 internal readonly struct HANDLE
 {
     internal readonly nint Value;
-
-    internal HANDLE(nint value) => Value = value;
 }

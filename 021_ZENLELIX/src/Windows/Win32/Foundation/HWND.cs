@@ -6,6 +6,4 @@ namespace Windows.Win32.Foundation;
 internal readonly struct HWND
 {
     internal readonly nint Value;
-
-    internal HWND(nint value) => Value = value;
 }
