@@ -1,11 +1,13 @@
 // Stand-in for the Microsoft.Xaml.Behaviors.Wpf package, written for this project (own code,
-// shaped by its callers): the Interaction.Behaviors attached collection, so XAML can write
-// <b:Interaction.Behaviors><local:SomeBehavior .../></b:Interaction.Behaviors> on an element.
+// shaped by its callers): the Interaction.Behaviors and Interaction.Triggers attached collections,
+// so XAML can write <b:Interaction.Behaviors><local:SomeBehavior .../></b:Interaction.Behaviors>
+// and <b:Interaction.Triggers><b:EventTrigger ...>...</b:EventTrigger></b:Interaction.Triggers>
+// on an element.
 using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors;
 
-/// <summary>Holds the attached behaviour collection of an element.</summary>
+/// <summary>Holds the attached behaviour and trigger collections of an element.</summary>
 public static class Interaction
 {
     // Registered under a name other than "Behaviors", so the XAML reader does not find a
@@ -18,14 +20,20 @@ public static class Interaction
             typeof(Interaction),
             new FrameworkPropertyMetadata(null, OnBehaviorCollectionChanged));
 
+    // Registered under a name other than "Triggers", for the same reason as the behaviours.
+    private static readonly DependencyProperty TriggerCollectionProperty =
+        DependencyProperty.RegisterAttached(
+            "TriggerCollection",
+            typeof(TriggerCollection),
+            typeof(Interaction),
+            new FrameworkPropertyMetadata(null, OnTriggerCollectionChanged));
+
     /// <summary>
     /// The behaviours of <paramref name="obj"/>; created and attached on first call, so it is never
     /// null.
     /// </summary>
     public static BehaviorCollection GetBehaviors(DependencyObject obj)
     {
-        ArgumentNullException.ThrowIfNull(obj);
-
         var behaviors = (BehaviorCollection?)obj.GetValue(BehaviorCollectionProperty);
         if (behaviors == null)
         {
@@ -38,14 +46,41 @@ public static class Interaction
         return behaviors;
     }
 
+    /// <summary>
+    /// The triggers of <paramref name="obj"/>; created and attached on first call, so it is never
+    /// null.
+    /// </summary>
+    public static TriggerCollection GetTriggers(DependencyObject obj)
+    {
+        var triggers = (TriggerCollection?)obj.GetValue(TriggerCollectionProperty);
+        if (triggers == null)
+        {
+            triggers = new TriggerCollection();
+            // As in GetBehaviors: obj becomes the inheritance context and the collection is
+            // attached to it.
+            obj.SetValue(TriggerCollectionProperty, triggers);
+        }
+
+        return triggers;
+    }
+
     private static void OnBehaviorCollectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         // A change inside the collection (a behaviour's own property) is reported with the same
-        // collection as old and new value; nothing is to be attached or detached then.
+        // collection as old and new value; nothing is to be attached then.
         if (ReferenceEquals(e.OldValue, e.NewValue))
             return;
 
-        (e.OldValue as BehaviorCollection)?.Detach();
         (e.NewValue as BehaviorCollection)?.Attach(d);
+    }
+
+    private static void OnTriggerCollectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        // As for the behaviours: a change inside the collection (an action's Command) is reported
+        // with the same collection as old and new value; nothing is to be attached then.
+        if (ReferenceEquals(e.OldValue, e.NewValue))
+            return;
+
+        (e.NewValue as TriggerCollection)?.Attach(d);
     }
 }
