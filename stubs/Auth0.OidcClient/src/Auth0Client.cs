@@ -1,11 +1,9 @@
 // Stand-in for the Auth0.OidcClient package (a sign-in service), written for this project (own
-// code, shaped by its callers). Login and logout only drive the configured browser with the
-// authorize or logout URL and hand back what the browser answered; no code is exchanged for tokens,
-// so a successful LoginResult carries no tokens. RefreshTokenAsync calls no token endpoint: it
-// always returns an error RefreshTokenResult (the real result's token properties cannot be set
-// from outside IdentityModel.OidcClient), which callers treat as a failed silent login.
-using System.Reflection;
-
+// code, shaped by its callers). No sign-in service is reached: login sends the configured browser
+// straight back to the redirect URI with a fresh code and, when the browser reports success, hands
+// back tokens for the local account that this stand-in issues itself (see IssuedTokens); logout
+// sends the browser straight to the post-logout redirect URI. A refresh answers new tokens for a
+// refresh token this stand-in issued and an error for any other.
 using IdentityModel.OidcClient;
 using IdentityModel.OidcClient.Browser;
 using IdentityModel.OidcClient.Results;
@@ -23,66 +21,41 @@ public class Auth0Client
     }
 
     /// <summary>
-    /// Opens the authorize page; the result is an error unless the browser reports success.
+    /// Sends the browser to the redirect URI with a fresh code; the result is an error unless the
+    /// browser reports success.
     /// </summary>
-    /// <param name="extraParameters">An object (e.g. anonymous) whose public properties are added to the authorize URL.</param>
+    /// <param name="extraParameters">Accepted for signature compatibility; no authorize page is asked.</param>
     public async Task<LoginResult> LoginAsync(object? extraParameters = null, CancellationToken cancellationToken = default)
     {
-        var startUrl = BuildUrl("authorize", extraParameters,
-            ("response_type", "code"),
-            ("client_id", _options.ClientId),
-            ("redirect_uri", _options.RedirectUri),
-            ("scope", _options.Scope));
+        var startUrl = $"{_options.RedirectUri}?code={IssuedTokens.NewValue()}";
 
         var browserResult = await _options.Browser!.InvokeAsync(new BrowserOptions(startUrl, _options.RedirectUri), cancellationToken);
 
         return browserResult.ResultType == BrowserResultType.Success
-            ? new LoginResult()
+            ? new IssuedLoginResult(IssuedTokens.Issue())
             : new LoginResult(browserResult.Error ?? browserResult.ResultType.ToString());
     }
 
     /// <summary>
-    /// Opens the logout page and returns how the browser answered.
+    /// Sends the browser to the post-logout redirect URI and returns how the browser answered.
     /// </summary>
-    /// <param name="federated">When true, the identity provider is asked to sign out too.</param>
-    /// <param name="extraParameters">An object (e.g. anonymous) whose public properties are added to the logout URL.</param>
+    /// <param name="federated">Accepted for signature compatibility; no identity provider is asked.</param>
+    /// <param name="extraParameters">Accepted for signature compatibility; no logout page is asked.</param>
     public async Task<BrowserResultType> LogoutAsync(bool federated = false, object? extraParameters = null, CancellationToken cancellationToken = default)
     {
-        var startUrl = BuildUrl("v2/logout", extraParameters,
-            ("client_id", _options.ClientId),
-            ("returnTo", _options.PostLogoutRedirectUri),
-            ("federated", federated ? string.Empty : null));
-
-        var browserResult = await _options.Browser!.InvokeAsync(new BrowserOptions(startUrl, _options.PostLogoutRedirectUri), cancellationToken);
+        var browserResult = await _options.Browser!.InvokeAsync(new BrowserOptions(_options.PostLogoutRedirectUri, _options.PostLogoutRedirectUri), cancellationToken);
 
         return browserResult.ResultType;
     }
 
     /// <summary>
-    /// Always an error result in this stand-in (see the file's top comment).
+    /// New tokens for a refresh token this stand-in issued, which is used up by it; an error result
+    /// for any other.
     /// </summary>
     public Task<RefreshTokenResult> RefreshTokenAsync(string refreshToken, CancellationToken cancellationToken = default)
     {
-        return Task.FromResult(new RefreshTokenResult { Error = "Refreshing tokens is not supported by this stand-in." });
-    }
-
-    /// <summary>
-    /// Builds https://{Domain}/{path}?... from the given pairs (those with a null value are left
-    /// out; an empty value gives a bare key) and the extra parameters' public properties.
-    /// </summary>
-    private string BuildUrl(string path, object? extraParameters, params (string Key, string? Value)[] parameters)
-    {
-        var extra = extraParameters?.GetType()
-            .GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Select(p => (p.Name, p.GetValue(extraParameters)?.ToString()))
-            ?? [];
-
-        var query = parameters.Concat(extra)
-            .Where(p => p.Item2 is not null)
-            .Select(p => p.Item2 == string.Empty
-                ? Uri.EscapeDataString(p.Item1)
-                : $"{Uri.EscapeDataString(p.Item1)}={Uri.EscapeDataString(p.Item2!)}");
-
-        return $"https://{_options.Domain}/{path}?{string.Join("&", query)}";
+        return Task.FromResult(IssuedTokens.Redeem(refreshToken)
+            ? new IssuedRefreshTokenResult(IssuedTokens.Issue())
+            : new RefreshTokenResult { Error = "invalid_grant" });
     }
 }

@@ -7,11 +7,12 @@ namespace Auth0.OidcClient;
 /// <summary>Settings for <see cref="Auth0Client"/>.</summary>
 public class Auth0ClientOptions
 {
-    /// <summary>Host name of the sign-in tenant, without scheme (e.g. "tenant.example.com").</summary>
+    /// <summary>Host name of the sign-in tenant; accepted for signature compatibility, no sign-in service is reached.</summary>
     public string Domain { get; set; } = string.Empty;
 
     public string ClientId { get; set; } = string.Empty;
 
+    /// <summary>Accepted for signature compatibility; the issued tokens carry no scope.</summary>
     public string? Scope { get; set; }
 
     /// <summary>Where the browser is sent back to after signing in; the browser's end URL for login.</summary>
@@ -20,7 +21,7 @@ public class Auth0ClientOptions
     /// <summary>Where the browser is sent back to after signing out; the browser's end URL for logout.</summary>
     public string? PostLogoutRedirectUri { get; set; }
 
-    /// <summary>Opens the sign-in and sign-out pages and waits for the redirect back.</summary>
+    /// <summary>Sends the user to the start URL and waits for the redirect back.</summary>
     public IBrowser? Browser { get; set; }
 
     /// <summary>Accepted for signature compatibility; this stand-in makes no back-channel calls.</summary>

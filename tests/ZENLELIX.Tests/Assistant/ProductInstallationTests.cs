@@ -3,6 +3,7 @@ using ZENLELIX.Assistant.Installer.Communication.Interfaces;
 using ZENLELIX.Assistant.Installer.Communication.Utilities.Interfaces;
 using ZENLELIX.Assistant.Messages;
 using ZENLELIX.Assistant.Messaging.Messages;
+using ZENLELIX.Core.InterProcessCommunication.Interfaces;
 using ZENLELIX.Tests.Support;
 using ProductInstallerService = ZENLELIX.Assistant.Services.ProductInstallation.IProductInstallerService;
 
@@ -89,22 +90,31 @@ public class ProductInstallationTests
     }
 
     [Fact]
-    public async Task A_busy_installer_answers_the_status_request()
+    public async Task An_installer_outlives_its_Assistant_and_answers_the_status_request_of_the_next()
     {
         using var http = new LocalHttpServer { SliceDelay = TimeSpan.FromMilliseconds(250) };
         var file = $"/files/Setup-{Guid.NewGuid():N}.exe";
-        http.Files[file] = new byte[320_000];
-        await using var services = AssistantHost.Build(RecordingIpcServer.InstallerPipeName);
+        http.Files[file] = new byte[800_000];
         using var messenger = ListenToInstallers();
-        var id = "busy-" + Guid.NewGuid();
-        await services.GetRequiredService<ProductInstallerService>().InstallAsync(id, "p", "Product", "5", http.BaseUri.TrimEnd('/') + file, 320_000);
-        await messenger.WaitForAsync(m => Of(m, id).OfType<Progress>().Any(p => p.HasInstallationProgress), Timeout);
+        var id = "outliving-" + Guid.NewGuid();
+        await using (var first = AssistantHost.Build(RecordingIpcServer.InstallerPipeName))
+        {
+            await first.GetRequiredService<ProductInstallerService>().InstallAsync(id, "p", "Product", "5", http.BaseUri.TrimEnd('/') + file, 800_000);
+            await messenger.WaitForAsync(m => Of(m, id).OfType<Progress>().Any(p => p.HasInstallationProgress), Timeout);
+        }
 
-        await services.GetRequiredService<IActiveClientDiscoveryService>().RequestActiveClientStatuses();
+        // No Assistant listens for a while; the download goes on.
+        await Task.Delay(TimeSpan.FromSeconds(6));
+        await using var next = AssistantHost.Build(RecordingIpcServer.InstallerPipeName);
+        var server = next.GetRequiredService<IIpcServer>();
+        await server.StartAsync();
+        await Poll.UntilAsync(() => server.IsClientConnected(id), Timeout);
+        await next.GetRequiredService<IActiveClientDiscoveryService>().RequestActiveClientStatuses();
 
         // It names its product again; the first report came when it started.
         var messages = await messenger.WaitForAsync(m => Of(m, id).OfType<ProcessStarted>().Count() >= 2, Timeout);
         Assert.True(Of(messages, id).OfType<ProcessStarted>().Count() >= 2);
-        await messenger.WaitForAsync(m => Of(m, id).LastOrDefault() is ProcessFailed, Timeout);
+        messages = await messenger.WaitForAsync(m => Of(m, id).LastOrDefault() is ProcessFailed, Timeout);
+        Assert.IsType<ProcessFailed>(Of(messages, id).Last());
     }
 }
