@@ -21,6 +21,7 @@ public class PipeClient<T> : IAsyncDisposable
     private CancellationTokenSource? _cts;
     private Task? _readLoop;
     private volatile bool _isConnecting;
+    private volatile bool _isDisposed;
 
     /// <param name="reconnectionInterval">The pause between two connection attempts in <see cref="ConnectAsync"/>.</param>
     public PipeClient(string pipeName, string serverName = ".", TimeSpan? reconnectionInterval = null, NewtonsoftJsonFormatter? formatter = null)
@@ -42,7 +43,8 @@ public class PipeClient<T> : IAsyncDisposable
 
     /// <summary>
     /// Waits for the server, trying again after each reconnection interval, until it answers or
-    /// <paramref name="ct"/> is cancelled.
+    /// <paramref name="ct"/> is cancelled. Once the client is disposed it stops trying and returns
+    /// without a connection.
     /// </summary>
     public async Task ConnectAsync(CancellationToken ct = default)
     {
@@ -57,6 +59,10 @@ public class PipeClient<T> : IAsyncDisposable
         {
             while (true)
             {
+                if (_isDisposed)
+                {
+                    return;
+                }
                 stream = new NamedPipeClientStream(_serverName, _pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
                 try
                 {
@@ -81,6 +87,11 @@ public class PipeClient<T> : IAsyncDisposable
         var cts = new CancellationTokenSource();
         lock (_gate)
         {
+            if (_isDisposed)
+            {
+                connection.Close();
+                return;
+            }
             _connection = connection;
             _cts = cts;
             _readLoop = Task.Run(() => RunAsync(connection, cts.Token), CancellationToken.None);
@@ -124,6 +135,10 @@ public class PipeClient<T> : IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
+        lock (_gate)
+        {
+            _isDisposed = true;
+        }
         await DisconnectAsync().ConfigureAwait(false);
         GC.SuppressFinalize(this);
     }

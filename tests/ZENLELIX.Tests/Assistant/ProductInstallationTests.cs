@@ -63,6 +63,18 @@ public class ProductInstallationTests
             Assert.IsType<ProcessFailed>(ofProcess.Last());
         }
         Assert.Contains(Of(messages, install), m => m is Progress { HasInstallationProgress: true, InstallationProgress: 100 });
+        await LeftThePipeAsync(services, install, uninstall, update);
+    }
+
+    /// <summary>
+    /// The host outlives the Installers it started until each has left the pipe on its way out, so
+    /// none reconnects to the next test's server.
+    /// </summary>
+    private static async Task LeftThePipeAsync(IServiceProvider services, params string[] ids)
+    {
+        var server = services.GetRequiredService<IIpcServer>();
+        await Poll.UntilAsync(() => !ids.Any(server.IsClientConnected), Timeout);
+        Assert.DoesNotContain(ids, server.IsClientConnected);
     }
 
     private sealed class CountingStarter : IZenlelixInstallerStarter
@@ -116,5 +128,6 @@ public class ProductInstallationTests
         Assert.True(Of(messages, id).OfType<ProcessStarted>().Count() >= 2);
         messages = await messenger.WaitForAsync(m => Of(m, id).LastOrDefault() is ProcessFailed, Timeout);
         Assert.IsType<ProcessFailed>(Of(messages, id).Last());
+        await LeftThePipeAsync(next, id);
     }
 }
