@@ -84,7 +84,6 @@ public class PipeClient<T> : IAsyncDisposable
         }
 
         var connection = new PipeConnection<T>(_pipeName, stream, _formatter);
-        var cts = new CancellationTokenSource();
         lock (_gate)
         {
             if (_isDisposed)
@@ -92,6 +91,7 @@ public class PipeClient<T> : IAsyncDisposable
                 connection.Close();
                 return;
             }
+            var cts = new CancellationTokenSource();
             _connection = connection;
             _cts = cts;
             _readLoop = Task.Run(() => RunAsync(connection, cts.Token), CancellationToken.None);
