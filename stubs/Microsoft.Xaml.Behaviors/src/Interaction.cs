@@ -18,7 +18,7 @@ public static class Interaction
             "BehaviorCollection",
             typeof(BehaviorCollection),
             typeof(Interaction),
-            new FrameworkPropertyMetadata(null, OnBehaviorCollectionChanged));
+            new FrameworkPropertyMetadata(null, OnCollectionChanged<Behavior>));
 
     // Registered under a name other than "Triggers", for the same reason as the behaviours.
     private static readonly DependencyProperty TriggerCollectionProperty =
@@ -26,7 +26,7 @@ public static class Interaction
             "TriggerCollection",
             typeof(TriggerCollection),
             typeof(Interaction),
-            new FrameworkPropertyMetadata(null, OnTriggerCollectionChanged));
+            new FrameworkPropertyMetadata(null, OnCollectionChanged<EventTrigger>));
 
     /// <summary>
     /// The behaviours of <paramref name="obj"/>; created and attached on first call, so it is never
@@ -34,16 +34,7 @@ public static class Interaction
     /// </summary>
     public static BehaviorCollection GetBehaviors(DependencyObject obj)
     {
-        var behaviors = (BehaviorCollection?)obj.GetValue(BehaviorCollectionProperty);
-        if (behaviors == null)
-        {
-            behaviors = new BehaviorCollection();
-            // Setting the value makes obj the collection's inheritance context and, through the
-            // change callback, attaches the collection to obj.
-            obj.SetValue(BehaviorCollectionProperty, behaviors);
-        }
-
-        return behaviors;
+        return GetOrCreate<BehaviorCollection>(obj, BehaviorCollectionProperty);
     }
 
     /// <summary>
@@ -52,35 +43,31 @@ public static class Interaction
     /// </summary>
     public static TriggerCollection GetTriggers(DependencyObject obj)
     {
-        var triggers = (TriggerCollection?)obj.GetValue(TriggerCollectionProperty);
-        if (triggers == null)
+        return GetOrCreate<TriggerCollection>(obj, TriggerCollectionProperty);
+    }
+
+    private static TCollection GetOrCreate<TCollection>(DependencyObject obj, DependencyProperty property)
+        where TCollection : Freezable, new()
+    {
+        var collection = (TCollection?)obj.GetValue(property);
+        if (collection == null)
         {
-            triggers = new TriggerCollection();
-            // As in GetBehaviors: obj becomes the inheritance context and the collection is
-            // attached to it.
-            obj.SetValue(TriggerCollectionProperty, triggers);
+            collection = new TCollection();
+            // Setting the value makes obj the collection's inheritance context and, through the
+            // change callback, attaches the collection to obj.
+            obj.SetValue(property, collection);
         }
 
-        return triggers;
+        return collection;
     }
 
-    private static void OnBehaviorCollectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnCollectionChanged<T>(DependencyObject d, DependencyPropertyChangedEventArgs e) where T : DependencyObject
     {
-        // A change inside the collection (a behaviour's own property) is reported with the same
-        // collection as old and new value; nothing is to be attached then.
+        // A change inside the collection (a behaviour's own property, an action's Command) is
+        // reported with the same collection as old and new value; nothing is to be attached then.
         if (ReferenceEquals(e.OldValue, e.NewValue))
             return;
 
-        (e.NewValue as BehaviorCollection)?.Attach(d);
-    }
-
-    private static void OnTriggerCollectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-    {
-        // As for the behaviours: a change inside the collection (an action's Command) is reported
-        // with the same collection as old and new value; nothing is to be attached then.
-        if (ReferenceEquals(e.OldValue, e.NewValue))
-            return;
-
-        (e.NewValue as TriggerCollection)?.Attach(d);
+        (e.NewValue as AttachableCollection<T>)?.Attach(d);
     }
 }
