@@ -22,6 +22,7 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
     private readonly IOptions<IcpClientConfiguration> _configuration;
 
     private PipeMessage? _lastPipeMessage;
+    private volatile bool _isDisconnectRequested;
 
     /// <summary>
     /// Communication guid for communication with server. Client should not receive published messages without ConnectionId
@@ -68,12 +69,14 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
     public async Task ConnectAsync(string connectionId, CancellationToken ct = default)
     {
         ConnectionId = connectionId;
+        _isDisconnectRequested = false;
         await _pipeClient.ConnectAsync(ct).ConfigureAwait(false);
     }
 
 
     public async Task DisconnectAsync(CancellationToken ct = default)
     {
+        _isDisconnectRequested = true;
         await _pipeClient.DisconnectAsync(ct).ConfigureAwait(false);
     }
 
@@ -93,6 +96,7 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
 
     public async ValueTask DisposeAsync()
     {
+        _isDisconnectRequested = true;
         if (_pipeClient.IsConnected)
         {
             await _pipeClient.DisconnectAsync();
@@ -114,7 +118,7 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
     {
 
         _logger.LogInformation($"Client disconnected from IPC server with connectionId {ConnectionId}");
-        if (_configuration.Value.AutoReconnect)
+        if (_configuration.Value.AutoReconnect && !_isDisconnectRequested)
         {
             await _pipeClient.ConnectAsync().ConfigureAwait(false);
         }        

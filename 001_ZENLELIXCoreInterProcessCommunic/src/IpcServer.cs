@@ -66,19 +66,20 @@ internal class IpcServer : IIpcServer, IIpcServerPublishingChannel
 
     public async Task EnsureClientConnectedAsync(string connectionId, CancellationToken ct)
     {
+        // Registered before the connection check, so a connect message between the two still finds
+        // it; callers waiting on the same id share it.
+        var completionSource = _clientConnectionsWaiters.GetOrAdd(connectionId, _ => new TaskCompletionSource());
         if (_clientConnections.ContainsKey(connectionId))
         {
-            return;
+            completionSource.TrySetResult();
         }
-        var completionSource = new TaskCompletionSource();
-        _clientConnectionsWaiters[connectionId] = completionSource;
         try
         {
             await completionSource.Task.WaitAsync(ct);
         }
         finally
         {
-            _clientConnectionsWaiters.Remove(connectionId, out _);
+            _clientConnectionsWaiters.TryRemove(new KeyValuePair<string, TaskCompletionSource>(connectionId, completionSource));
         }
     }
 
@@ -124,9 +125,9 @@ internal class IpcServer : IIpcServer, IIpcServerPublishingChannel
             _clientConnections[args.Message.ConnectionId] = args.Connection;
             _logger.LogInformation($"Got {nameof(ClientConnectedMessage)} from connection {args.Message.ConnectionId}. Connections count: {_clientConnections.Count}");
 
-            if (_clientConnectionsWaiters.ContainsKey(args.Message.ConnectionId))
+            if (_clientConnectionsWaiters.TryGetValue(args.Message.ConnectionId, out var waiter))
             {
-                _clientConnectionsWaiters[args.Message.ConnectionId].SetResult();
+                waiter.TrySetResult();
             }
         }
 

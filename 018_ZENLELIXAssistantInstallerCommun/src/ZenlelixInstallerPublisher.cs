@@ -56,8 +56,8 @@ internal class ZenlelixInstallerPublisher<T> : IZenlelixInstallerPublisher<T> wh
 
                 // Waits for the launched installer to connect back; the token cancels after
                 // WaitForClientConnectS seconds, e.g. 30 gives the elevated process half a minute.
-                await m_ipcServer.EnsureClientConnectedAsync(connectionId,
-                    new CancellationTokenSource(TimeSpan.FromSeconds(m_ipcServerConfiguration.Value.WaitForClientConnectS)).Token);
+                using var connectTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(m_ipcServerConfiguration.Value.WaitForClientConnectS));
+                await m_ipcServer.EnsureClientConnectedAsync(connectionId, connectTimeout.Token);
             }
 
             await m_ipcServerPublisher.PublishAsync(message, connectionId);

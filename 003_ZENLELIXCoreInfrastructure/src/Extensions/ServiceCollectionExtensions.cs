@@ -66,9 +66,7 @@ public static class ServiceCollectionExtensions
         // The engine is a process-wide singleton set up here, so calling this twice initializes it
         // again.
         TelemetryEngine.Instance.Initialize(ClientAwareTelemetry.Instance, telemetryConfig);
-        // Binds the options to the root configuration, not to the
-        // ApplicationTelemetryConfiguration section read above.
-        services.Configure<ApplicationTelemetryConfiguration>(configuration);
+        services.Configure<ApplicationTelemetryConfiguration>(configuration.GetSection("ApplicationTelemetryConfiguration"));
         services.AddSingleton<ITelemetryEngine>(TelemetryEngine.Instance);
         services.AddSingleton<IClientAwareTelemetry>(ClientAwareTelemetry.Instance);
 

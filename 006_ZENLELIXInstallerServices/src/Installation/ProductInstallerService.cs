@@ -107,17 +107,17 @@ internal class ProductInstallerService : IProductInstallerService
 
             await _prepareInstallationDirectoriesStep.PerformAsync(
                 new PrepareInstallationDirectoriesStepParameters(productUnpackLocation, _productInstallerServiceSettings.Value.FullDownloadLocation),
-                installationStepId);
+                installationStepId, ct);
 
             // The download must finish before extraction, because extraction reads the installer
             // path this step returns.
             var downloadExeStepOutput = await _downloadExeStep.PerformAsync(
                 new DownloadExeStepParameters(downloadUri, _productInstallerServiceSettings.Value.FullDownloadLocation, knownContentLength, _httpClient),
-                installationStepId);
+                installationStepId, ct);
 
             await _extractExeStep.PerformAsync(
                 new ExtractExeStepParameters(downloadExeStepOutput.InstallerFilePath, productUnpackLocation),
-                installationStepId);
+                installationStepId, ct);
 
             // Download and extraction run outside the machine-wide lock so they can overlap with
             // other installers; only the work that changes the system runs inside it.
@@ -126,19 +126,19 @@ internal class ProductInstallerService : IProductInstallerService
                     // External msiexec activity is checked only after the internal lock is held,
                     // so no other instance of this service can start an MSI between the check and
                     // the install.
-                    await _waitForOtherExternalInstallationsStep.PerformAsync(new WaitForOtherExternalInstallationsStepParameters(), installationStepId);
+                    await _waitForOtherExternalInstallationsStep.PerformAsync(new WaitForOtherExternalInstallationsStepParameters(), installationStepId, ct);
 
                     // Dependencies go in before the MSI, which may need them to be present.
                     await _installDependenciesStep.PerformAsync(
                         new InstallDependenciesStepParameters(productUnpackLocation),
-                        installationStepId);
+                        installationStepId, ct);
 
                     // These public MSI properties are passed unchanged to the install step.
                     await _installMsiStep.PerformAsync(
                         new InstallMsiStepParameters(productUnpackLocation, "SHOWACTIVATE=0 NGEN=1 LicenseMode=Login"),
-                        installationStepId);
+                        installationStepId, ct);
 
-                }), installationStepId);
+                }), installationStepId, ct);
 
         },
         "FailedToInstallProduct", "Could not install product");
@@ -157,7 +157,7 @@ internal class ProductInstallerService : IProductInstallerService
 
             await _waitForOtherInstallationsStep.PerformAsync(new WaitForOtherInternalInstallationsStepParameters(async () =>
             {
-                await _waitForOtherExternalInstallationsStep.PerformAsync(new WaitForOtherExternalInstallationsStepParameters(), installationStepId);
+                await _waitForOtherExternalInstallationsStep.PerformAsync(new WaitForOtherExternalInstallationsStepParameters(), installationStepId, ct);
 
                 // The MSI is preferred only when exactly one .msi sits in the unpack folder; none
                 // or several fall back to finding the product code by name and major version.
@@ -167,7 +167,7 @@ internal class ProductInstallerService : IProductInstallerService
 
                     await _uninstallMsiStep.PerformAsync(
                         new UninstallMsiStepParameters(productUnpackLocation),
-                        installationStepId);
+                        installationStepId, ct);
                 }
                 else
                 {
@@ -175,15 +175,15 @@ internal class ProductInstallerService : IProductInstallerService
 
                     await _uninstallApplicationStep.PerformAsync(
                         new UninstallApplicationStepParameters(productName, productMajorVersion),
-                        installationStepId);
+                        installationStepId, ct);
                 }
-            }), installationStepId);
+            }), installationStepId, ct);
 
             // Cleanup runs after the lock is released and only when uninstall did not throw, so a
             // failed removal leaves the files in place.
             await _cleanInstallationFilesStep.PerformAsync(
                             new CleanInstallationFilesStepParameters(productUnpackLocation, downloadFile),
-                            installationStepId);
+                            installationStepId, ct);
 
         },
         "FailedToUninstallProduct", "Could not uninstall install product");

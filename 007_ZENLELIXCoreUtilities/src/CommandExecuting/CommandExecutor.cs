@@ -5,7 +5,7 @@ internal class CommandExecutor : ICommandExecutor
 {
     public async Task ExecuteAsync(string command, CancellationToken ct = default)
     {
-        Process process = new()
+        using Process process = new()
         {
             StartInfo =
             {

@@ -14,7 +14,7 @@ internal class ElevatedApplicationStarter : IElevatedApplicationStarter
             UseShellExecute = true,
             Verb = ignoreElevationIfAlreadyAdmin && Environment.IsPrivilegedProcess ? string.Empty : "runas" // Elevate process. Prompt UAC
         };
-        var process = new Process() { StartInfo = processInfo };
+        using var process = new Process() { StartInfo = processInfo };
         process.Start();
         if (waitForExit)
         {

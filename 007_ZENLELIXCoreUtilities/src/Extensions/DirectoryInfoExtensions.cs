@@ -18,6 +18,6 @@ internal static class DirectoryInfoExtensions
     /// system directory. A folder the system lacks comes back empty and matches nothing.
     /// </summary>
     public static bool IsSystemDirectory(this DirectoryInfo directoryInfo) 
-        => systemPaths.Any(sysPath  => sysPath.Length > 0 && directoryInfo.ToString().StartsWith(sysPath,
+        => systemPaths.Any(sysPath  => sysPath.Length > 0 && directoryInfo.FullName.StartsWith(sysPath,
                                        StringComparison.OrdinalIgnoreCase));
 }

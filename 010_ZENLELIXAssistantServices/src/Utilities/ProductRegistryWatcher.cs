@@ -55,12 +55,21 @@ public class ProductRegistryWatcher : IProductRegistryWatcher
             // this tick.
             foreach (var product in _observedProducts)
             {
-                bool isInstalled = IsProductInstalled(product.Key);
-                if (isInstalled != product.Value)
+                try
                 {
-                    _observedProducts[product.Key] = isInstalled;
-                    await _publisher.PublishAsync(new RegistryChanged(product.Key, isInstalled));
-                    _logger.LogInformation($"Detected product {product.Key.Id} installation state change. New IsInstalledValue {isInstalled}");
+                    bool isInstalled = IsProductInstalled(product.Key);
+                    // Updated only while the entry is still watched, so a product that ClearWatch
+                    // removed meanwhile is not added back.
+                    if (isInstalled != product.Value && _observedProducts.TryUpdate(product.Key, isInstalled, product.Value))
+                    {
+                        await _publisher.PublishAsync(new RegistryChanged(product.Key, isInstalled));
+                        _logger.LogInformation($"Detected product {product.Key.Id} installation state change. New IsInstalledValue {isInstalled}");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // One failed lookup or publish must not end the polling loop.
+                    _logger.LogError(ex, $"Could not check product {product.Key.Id} installation state");
                 }
             }
         }

@@ -12,17 +12,25 @@ public class ProxyTests
     public sealed class Settings : IProxySettingsProvider
     {
         public static Result<HttpProxySettings> Current { get; set; } = new HttpProxySettings();
-        public Task<Result<HttpProxySettings>> GetProxySettingsAsync() => Task.FromResult(Current);
+        public async Task<Result<HttpProxySettings>> GetProxySettingsAsync()
+        {
+            await Task.Delay(50); // read as from a file: completes later
+            return Current;
+        }
     }
 
     [Fact]
     public async Task Only_an_enabled_proxy_that_could_be_read_is_put_on_the_handler()
     {
-        var configurator = new ServiceCollection().AddGloalHttpProxy<Settings>().BuildServiceProvider()
-            .GetRequiredService<IHttpClientHandlerProxyConfigurator>();
+        var services = new ServiceCollection().AddGloalHttpProxy<Settings>().AddHttpClient().BuildServiceProvider();
+        var configurator = services.GetRequiredService<IHttpClientHandlerProxyConfigurator>();
 
         Settings.Current = new HttpProxySettings(true, new Uri("http://localhost:3128"), "user", new NetworkCredential("", "secret").SecurePassword);
         var enabled = await configurator.CreateClientHandler();
+        // Every client from the factory has the proxy on its handler once the handler is built.
+        HttpMessageHandler? fromFactory = services.GetRequiredService<IHttpMessageHandlerFactory>().CreateHandler("any");
+        while (fromFactory is DelegatingHandler delegating) fromFactory = delegating.InnerHandler;
+        Assert.IsType<WebProxy>(Assert.IsType<HttpClientHandler>(fromFactory).Proxy);
         Settings.Current = new HttpProxySettings(false, new Uri("http://localhost:3128"));
         var disabled = await configurator.CreateClientHandler();
         Settings.Current = Result.Fail("unreadable");

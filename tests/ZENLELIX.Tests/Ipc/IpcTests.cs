@@ -42,9 +42,11 @@ public class IpcTests
         var clientB = new Client(pipeName);
         using var cts = new CancellationTokenSource(Timeout);
 
+        // Two waits for the same id, begun before its client connects: both end when it does.
+        var waitsForA = Task.WhenAll(server.Server.EnsureClientConnectedAsync("a", cts.Token), server.Server.EnsureClientConnectedAsync("a", cts.Token));
         await clientA.Services.GetRequiredService<IIpcClient>().ConnectAsync("a", cts.Token);
         await clientB.Services.GetRequiredService<IIpcClient>().ConnectAsync("b", cts.Token);
-        await server.Server.EnsureClientConnectedAsync("a", cts.Token);
+        await waitsForA;
         await server.Server.EnsureClientConnectedAsync("b", cts.Token);
         Assert.Equal(["a", "b"], server.Server.ConnectedClients.Order());
 

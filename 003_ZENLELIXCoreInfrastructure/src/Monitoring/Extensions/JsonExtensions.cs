@@ -29,6 +29,7 @@ public static class JsonExtensions
         }
 
         string selfSerialization = JsonSerializer.Serialize(document);
+        document.Dispose();
 
         Dictionary<string, string> dict = new Dictionary<string, string>()
             { { "_self", selfSerialization } };

@@ -40,7 +40,7 @@ class ProductRegistryFinder : IProductRegistryFinder
         foreach (var productsSubKey in productsSubKeys)
         {
             // Product subkeys that vanish between listing and opening are skipped.
-            var productsSubKeyItem = Registry.LocalMachine.OpenSubKey(Path.Combine(_registrySettings.Value.LocalMachineBaseProductsPath, productsSubKey));
+            using var productsSubKeyItem = Registry.LocalMachine.OpenSubKey(Path.Combine(_registrySettings.Value.LocalMachineBaseProductsPath, productsSubKey));
             if (productsSubKeyItem is null)
             {
                 continue;

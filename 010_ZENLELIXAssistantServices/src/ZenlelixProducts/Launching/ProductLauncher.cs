@@ -45,7 +45,7 @@ internal class ProductLauncher : IProductLauncher
       logger.LogInformation("Launching " + fullpath);
       // Process.Start with a file name runs without shell execution, so fullpath must name an
       // executable file.
-      Process.Start(fullpath);
+      Process.Start(fullpath)?.Dispose();
     }, "FailedToLaunchProduct", "Could not launch product", new { executableName, registryPath });
   }
 }

@@ -87,6 +87,7 @@ internal static class PInvoke
     /// Raw import; the other MsiEnableLog overloads all forward to it.
     /// </summary>
     [global::System.Runtime.InteropServices.DllImport("msi.dll", EntryPoint = "MsiEnableLogW", ExactSpelling = true)]
+    [global::System.Runtime.InteropServices.DefaultDllImportSearchPaths(global::System.Runtime.InteropServices.DllImportSearchPath.System32)]
     internal static extern uint MsiEnableLogNative([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U4)] global::Windows.Win32.System.ApplicationInstallationAndServicing.INSTALLLOGMODE dwLogMode, global::Windows.Win32.Foundation.PCWSTR szLogFile, uint dwLogAttributes);
 
     /// <summary>

@@ -106,9 +106,9 @@ public class MsiInstaller : IMsiInstaller
                     // Install the package
                     uint returnCode = PInvoke.MsiInstallProduct(new PCWSTR(pMsiPath), new PCWSTR(pArgments));
 
-                    // Any nonzero result is treated as failure, so an informational success code
-                    // such as a reboot request also throws.
-                    if (returnCode != 0u)
+                    // Success, including the success codes that ask for or start a reboot
+                    // (3010, 1641), returns; any other result is a failure.
+                    if (returnCode is not (0u or 3010u or 1641u))
                     {
                         throw new InstallationFailedException(returnCode, msiPath);
                     }
@@ -124,13 +124,10 @@ public class MsiInstaller : IMsiInstaller
         }
         finally
         {
-            if (previousExternalUiHandler is not null)
-            {
-                // The previous external handler is restored only if registration returned one; the
-                // internal UI level is always restored, so process-wide installer UI state is left
-                // as it was found.
-                PInvoke.MsiSetExternalUIW(previousExternalUiHandler, 0u, null);
-            }
+            // The previous external handler is restored, or none when registration returned none,
+            // so this handler is never left registered; the internal UI level is always restored,
+            // so process-wide installer UI state is left as it was found.
+            PInvoke.MsiSetExternalUIW(previousExternalUiHandler!, 0u, null);
 
             PInvoke.MsiSetInternalUI(previousUiLevel, null);
             GC.KeepAlive(uiHandler);
