@@ -19,11 +19,9 @@ internal class PackageManger : IPackageManger
     public async Task UpdatePackageAsync(Uri packageUri, IEnumerable<Uri> dependencyPackageUris,
         DeploymentOptions deploymentOptions)
     {
-        // The passed dependencies and options are not forwarded: the call always uses default
-        // dependencies and ForceApplicationShutdown.
         PackageManager packageManager = new();
         Windows.Foundation.IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> deploymentOperation
-            = packageManager.UpdatePackageAsync(packageUri, default, DeploymentOptions.ForceApplicationShutdown);
+            = packageManager.UpdatePackageAsync(packageUri, dependencyPackageUris, deploymentOptions);
 
         await deploymentOperation;
     }

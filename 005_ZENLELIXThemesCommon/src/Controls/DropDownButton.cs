@@ -82,14 +82,15 @@ public class DropDownButton : ItemsControl
         _toggleButton = (ToggleButton)GetTemplateChild("PART_ToggleButton");
         _popup = (Popup)GetTemplateChild("PART_Popup");
 
-        _popup.PreviewMouseDown += _popup_PreviewMouseDown;
+        _popup.MouseDown += _popup_MouseDown;
     }
 
     /// <summary>
-    /// Marking every mouse-down inside the popup as handled stops it from bubbling out to the
-    /// toggle button or the window. Items therefore act on mouse-up, which this does not block.
+    /// Marking every mouse-down that bubbles up to the popup as handled stops it from going on to
+    /// the toggle button or the window. Controls inside the popup still receive it first, so a
+    /// button there can be pressed; items act on mouse-up, which this does not block.
     /// </summary>
-    private void _popup_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+    private void _popup_MouseDown(object sender, MouseButtonEventArgs e)
     {
         e.Handled = true;
     }

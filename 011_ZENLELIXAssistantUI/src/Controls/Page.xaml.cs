@@ -10,11 +10,7 @@ public partial class Page : UserControl
     /// and let the template present it.
     /// </summary>
     public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(nameof(Header), typeof(object), typeof(Page));
-    /// <summary>
-    /// Registered with Card as owner, not Page, so the metadata belongs to that type; changing the
-    /// owner alters which class the property is keyed to.
-    /// </summary>
-    public static readonly DependencyProperty PageContentProperty = DependencyProperty.Register(nameof(PageContent), typeof(object), typeof(Card));
+    public static readonly DependencyProperty PageContentProperty = DependencyProperty.Register(nameof(PageContent), typeof(object), typeof(Page));
 
     public object? Header
     {

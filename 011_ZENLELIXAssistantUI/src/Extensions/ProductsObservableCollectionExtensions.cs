@@ -19,9 +19,8 @@ namespace ZENLELIX.Assistant.UI.Extensions
                 DateTime.Compare(model.ReleaseDate ?? DateTime.MinValue,
                     productModel.ReleaseDate ?? DateTime.MinValue) < 0);
 
-            // With no older model found the index becomes 0, so the item goes to the front, not
-            // the end.
-            var index = alreadyAddedModel is null ? 0 : productModels.IndexOf(alreadyAddedModel);
+            // With no older model found the item goes to the end.
+            var index = alreadyAddedModel is null ? productModels.Count : productModels.IndexOf(alreadyAddedModel);
 
             productModels.Insert(index, productModel);
         }

@@ -31,16 +31,21 @@ internal class AnotherInstancePipeClient : IAnotherInstancePipeClient
     {
         // A fresh random name is used for each connection, so repeated starts never reuse one.
         await _ipcClient.ConnectAsync(Guid.NewGuid().ToString(), ct);
-        await _ipcClientPublisher.PublishAsync(new AnotherInstanceStartedUpNotification(), ct);
-
-        // The parameter message is sent only when the startup arguments carry a URI; the plain
-        // notification is always sent first.
-        if (e.TryGetUriParameter(out var protocol, out var query))
+        try
         {
-            await _ipcClientPublisherWithParameters.PublishAsync(new AnotherInstanceStartedUpWithCustomUriParametersNotification(protocol, query), ct);
-        }
+            await _ipcClientPublisher.PublishAsync(new AnotherInstanceStartedUpNotification(), ct);
 
-        // Disconnect is skipped if any earlier await throws or is cancelled.
-        await _ipcClient.DisconnectAsync(ct);
+            // The parameter message is sent only when the startup arguments carry a URI; the plain
+            // notification is always sent first.
+            if (e.TryGetUriParameter(out var protocol, out var query))
+            {
+                await _ipcClientPublisherWithParameters.PublishAsync(new AnotherInstanceStartedUpWithCustomUriParametersNotification(protocol, query), ct);
+            }
+        }
+        finally
+        {
+            // Disconnect runs even if a publish throws or is cancelled.
+            await _ipcClient.DisconnectAsync(ct);
+        }
     }
 }

@@ -199,11 +199,11 @@ public partial class AuthenticationViewModel : ObservableObject
     {
         // A new source per attempt; the command cancels the previous one through the shared field
         // before firing.
-        _cts = new CancellationTokenSource();
-        var loginResult = await _authenticationServeice.LoginAsync(_cts.Token).ConfigureAwait(true);
+        var cts = _cts = new CancellationTokenSource();
+        var loginResult = await _authenticationServeice.LoginAsync(cts.Token).ConfigureAwait(true);
         
         // No longer interactive --meaning this task has been canceled by user, so bail.
-        if (_cts.IsCancellationRequested)
+        if (cts.IsCancellationRequested)
         {
             return;
         }

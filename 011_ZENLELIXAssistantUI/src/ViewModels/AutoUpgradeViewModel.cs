@@ -236,7 +236,8 @@ namespace ZENLELIX.Assistant.UI.ViewModels
                 return;
             }
 
-            _stateMachine.TryChangeState(AutoUpgradeTrigger.UpgradeFailed);
+            // On success the machine stays in Upgrading; the deployment closes and restarts the
+            // process.
         }
     }
 }

@@ -69,9 +69,10 @@ namespace ZENLELIX.Assistant.UI.ViewModels
                 this.ErrorText = string.Empty;
                 var httpProxySettingsResult = await _proxySettingsService.GetProxySettingsAsync();
 
-                // On a failed load the editor keeps its previous values and no error is shown.
+                // On a failed load the editor keeps its previous values and shows the error.
                 if (httpProxySettingsResult.IsFailed)
                 {
+                    Application.Current.Dispatcher.Invoke(() => this.ErrorText = httpProxySettingsResult.Error());
                     return;
                 }
 

@@ -32,6 +32,7 @@ public class AuthorizationClientHandler : DelegatingHandler
             // whatever token is current, and a second 401 is returned to the caller.
             await authenticationService.LoginSilentAsync();
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authenticationService.AccessToken);
+            response.Dispose();
             response = await base.SendAsync(request, cancellationToken);
         }
         return response;

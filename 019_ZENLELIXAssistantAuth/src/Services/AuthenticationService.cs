@@ -163,7 +163,7 @@ public class AuthenticationService : IAuthenticationService
 
             if (loginResult.Value.IsError)
             {
-                telemetryEngine.TrackEvent("LoginAuthenticationFailed", loginResult.Errors);
+                telemetryEngine.TrackEvent("LoginAuthenticationFailed", new { loginResult.Value.Error });
                 return Result.Fail("Auhtentication failed");
             }
 

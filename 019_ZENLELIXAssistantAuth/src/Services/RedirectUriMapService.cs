@@ -58,9 +58,9 @@ internal class RedirectUriMapService : IRedirectUriMapService
             // A failed elevated start (for example a refused prompt) turns off later attempts for
             // this runtime.
             runtimeSettingsService.HasUacRights = false;
+            return false;
         }
 
-        // The code stays 0 when the start threw, so that case also counts as success.
         return resultCode == 0;
     }
 

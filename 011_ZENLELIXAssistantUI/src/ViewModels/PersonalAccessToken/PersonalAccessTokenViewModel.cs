@@ -67,7 +67,8 @@ public partial class PersonalAccessTokenViewModel : ObservableObject
         _stateMachine.Configure(PersonalAccessTokenState.Failed)
             .Permit(PersonalAccessTokenTrigger.Found, PersonalAccessTokenState.Available)
             .Permit(PersonalAccessTokenTrigger.NotFound, PersonalAccessTokenState.NotAvailable)
-            .PermitReentry(PersonalAccessTokenTrigger.ReadFailed);
+            .PermitReentry(PersonalAccessTokenTrigger.ReadFailed)
+            .Permit(PersonalAccessTokenTrigger.Edit, PersonalAccessTokenState.Editing);
         
         // State is set through the dispatcher because triggers may fire off the UI thread and the
         // generated property raises change notifications that bound commands react to.
@@ -95,7 +96,7 @@ public partial class PersonalAccessTokenViewModel : ObservableObject
             PersonalAccessToken = readResult.Value;
             _stateMachine.TryChangeState(PersonalAccessTokenTrigger.Found);
         }
-        else if (string.IsNullOrEmpty(PersonalAccessToken))
+        else if (readResult.IsSuccess)
         {
             _stateMachine.TryChangeState(PersonalAccessTokenTrigger.NotFound);
         }

@@ -156,10 +156,9 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
                      .OnEntryFrom(AvailableProductTrigger.Launch, Launch)
                      .OnEntry(() => telemetryEngine.TrackButtonClick("Launch", Product.ExtractTelemetryInfo()));
 
-        // Unblock goes back only to one of these five states. Blocked can also be entered from
-        // StartedUpWithCustomUriParameters, but no Unblock transition is configured for that
-        // source, so Unblock is not permitted in that case.
+        // Unblock goes back to whichever of these six states Blocked was entered from.
         _stateMachine.Configure(AvailableProductState.Blocked)
+                     .PermitIf(AvailableProductTrigger.Unblock, AvailableProductState.StartedUpWithCustomUriParameters, () => _unBlockState == AvailableProductState.StartedUpWithCustomUriParameters)
                      .PermitIf(AvailableProductTrigger.Unblock, AvailableProductState.Available, () => _unBlockState == AvailableProductState.Available)
                      .PermitIf(AvailableProductTrigger.Unblock, AvailableProductState.FailedToInstall, () => _unBlockState == AvailableProductState.FailedToInstall)
                      .PermitIf(AvailableProductTrigger.Unblock, AvailableProductState.Installed, () => _unBlockState == AvailableProductState.Installed)

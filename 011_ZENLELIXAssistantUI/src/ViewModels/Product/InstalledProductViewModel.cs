@@ -54,6 +54,8 @@ public partial class InstalledProductViewModel : ProductViewModelBase
     [NotifyCanExecuteChangedFor(nameof(LaunchCommand))]
     [NotifyCanExecuteChangedFor(nameof(ChangeUserLicenseModeCommand))]
     [NotifyCanExecuteChangedFor(nameof(ChangeCommonLicenseModeCommand))]
+    [NotifyCanExecuteChangedFor(nameof(ChangeUserLevelCommand))]
+    [NotifyCanExecuteChangedFor(nameof(ChangeCommonLevelCommand))]
 
     [ObservableProperty]
     private InstalledProductState _state;
@@ -220,6 +222,7 @@ public partial class InstalledProductViewModel : ProductViewModelBase
             .OnEntryFromAsync(InstalledProductTrigger.UpdateSucessfull, AssignUpdatedProductAsync); 
 
         _stateMachine.Configure(InstalledProductState.Blocked)
+            .PermitIf(InstalledProductTrigger.Unblock, InstalledProductState.StaredUpWithCustomUriParameters, () => _previousState == InstalledProductState.StaredUpWithCustomUriParameters)
             .PermitIf(InstalledProductTrigger.Unblock, InstalledProductState.Installed, () => _previousState == InstalledProductState.Installed)
             .PermitIf(InstalledProductTrigger.Unblock, InstalledProductState.FailedToLaunch, () => _previousState == InstalledProductState.FailedToLaunch)
             .PermitIf(InstalledProductTrigger.Unblock, InstalledProductState.Launching, () => _previousState == InstalledProductState.Launching)

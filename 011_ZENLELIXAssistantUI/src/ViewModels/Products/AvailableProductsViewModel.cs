@@ -54,6 +54,14 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
+                        // Checked again on the UI thread, since another message for the same pair
+                        // may have added its group after the check above.
+                        if (Products.Any(productViewModel => productViewModel.MajorVersion == message.Product.MajorVersion &&
+                                                             productViewModel.ProductName == message.Product.ProductName))
+                        {
+                            return;
+                        }
+
                         // A group created from a registry change starts with this single product;
                         // later products of the same name and major version are skipped by the
                         // check above.

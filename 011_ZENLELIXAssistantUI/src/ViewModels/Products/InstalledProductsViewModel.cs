@@ -90,7 +90,11 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
                         var installedProductViewModel = productViewModelFactory.CreateInstalledProductViewModel(message.Product);
                         await installedProductViewModel.RefreshProductLicenseData();
                         await installedProductViewModel.RefreshProductLevelData();
-                        Products.Add(installedProductViewModel);
+                        // Another message for the same product may have added it during the awaits.
+                        if (!Products.Any(x => x.Product?.Id == message.Product.Id || x.IsUpdatingToProduct(message.Product.Id)))
+                        {
+                            Products.Add(installedProductViewModel);
+                        }
                     });
                 }
             });
