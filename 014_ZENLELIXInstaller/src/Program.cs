@@ -66,7 +66,7 @@ internal class Program
 
         // Add Proxy
         builder.Services.Configure<ProxySettings>(c => c.Uri = proxy);
-        builder.Services.AddGloalHttpProxy<ProxySettingsProvider>();
+        builder.Services.AddGlobalHttpProxy<ProxySettingsProvider>();
 
         // Add Services
         builder.Services.AddZenlelixInstallerInfrastructureServices();
@@ -82,10 +82,10 @@ internal class Program
         });
 
 
-        builder.Services.AddIpcSubsciber<StartInstallationNotificationSubscriber, ZENLELIX.Assistant.Messages.StartInstallationNotification>();
-        builder.Services.AddIpcSubsciber<StartUninstallationNotificationSubscriber, ZENLELIX.Assistant.Messages.StartUninstallationNotification>();
-        builder.Services.AddIpcSubsciber<StartUpdateNotificationSubscriber, ZENLELIX.Assistant.Messages.StartUpdateNotification>();
-        builder.Services.AddIpcSubsciber<GetStatusNotificationSubscriber, ZENLELIX.Assistant.Messages.GetStatusNotification>();
+        builder.Services.AddIpcSubscriber<StartInstallationNotificationSubscriber, ZENLELIX.Assistant.Messages.StartInstallationNotification>();
+        builder.Services.AddIpcSubscriber<StartUninstallationNotificationSubscriber, ZENLELIX.Assistant.Messages.StartUninstallationNotification>();
+        builder.Services.AddIpcSubscriber<StartUpdateNotificationSubscriber, ZENLELIX.Assistant.Messages.StartUpdateNotification>();
+        builder.Services.AddIpcSubscriber<GetStatusNotificationSubscriber, ZENLELIX.Assistant.Messages.GetStatusNotification>();
 
 
         builder.Services.AddSingleton<IShutDownManager, ShutDownManager>();

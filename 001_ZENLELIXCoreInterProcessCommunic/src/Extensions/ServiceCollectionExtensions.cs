@@ -41,7 +41,7 @@ public static class ServiceCollectionExtensions
         return serviceCollection;
     }
 
-    public static IServiceCollection AddIpcSubsciber<T, TMessage>(this IServiceCollection serviceCollection) where T : class, IIpcSubscriber<TMessage>
+    public static IServiceCollection AddIpcSubscriber<T, TMessage>(this IServiceCollection serviceCollection) where T : class, IIpcSubscriber<TMessage>
     {
         serviceCollection.AddSingleton<IIpcSubscriber<TMessage>, T>();
         return serviceCollection;

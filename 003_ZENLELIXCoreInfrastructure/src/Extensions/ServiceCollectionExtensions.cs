@@ -112,13 +112,13 @@ public static class ServiceCollectionExtensions
     /// Allow using default HttpClient factory with Global Proxy.
     /// This will affect all services registered to use HttpClient (even thirdparty ones)
     /// </summary>
-    /// <typeparam name="TProxySettingsSerice">Implementation of IProxySettingsProvider</typeparam>
-    public static IServiceCollection AddGloalHttpProxy<TProxySettingsSerice>(this IServiceCollection services)
-        where TProxySettingsSerice : IProxySettingsProvider
+    /// <typeparam name="TProxySettingsService">Implementation of IProxySettingsProvider</typeparam>
+    public static IServiceCollection AddGlobalHttpProxy<TProxySettingsService>(this IServiceCollection services)
+        where TProxySettingsService : IProxySettingsProvider
     {
         // The filter applies to every named and typed client from IHttpClientFactory, so the proxy
         // settings reach clients registered by other libraries too.
-        services.AddSingleton(typeof(IProxySettingsProvider), typeof(TProxySettingsSerice));
+        services.AddSingleton(typeof(IProxySettingsProvider), typeof(TProxySettingsService));
         services.AddSingleton<IHttpClientHandlerProxyConfigurator, HttpClientHandlerProxyConfigurator>();
         services.AddSingleton<IHttpMessageHandlerBuilderFilter, HttpProxyMessageHandlerFilter>();
 

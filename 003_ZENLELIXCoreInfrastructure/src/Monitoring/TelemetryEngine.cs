@@ -83,9 +83,9 @@ public sealed class TelemetryEngine : ITelemetryEngine
 
         if (properties != null)
         {
-            foreach (var key in properties)
+            foreach (var property in properties)
             {
-                eventTelemetry.Properties.Add(key);
+                eventTelemetry.Properties.Add(property);
             }
         }
 

@@ -19,10 +19,10 @@ public static class ServiceCollectionExtensions
         serviceCollection.AddIpcClient(configuration);
 
         // Notification Subscribers
-        serviceCollection.AddIpcSubsciber<AnotherInstanceStartedUpWithCustomUriParametersNotificationSubscriber,
+        serviceCollection.AddIpcSubscriber<AnotherInstanceStartedUpWithCustomUriParametersNotificationSubscriber,
             AnotherInstanceStartedUpWithCustomUriParametersNotification>();
 
-        serviceCollection.AddIpcSubsciber<AnotherInstanceStartedUpNotificationSubscriber,
+        serviceCollection.AddIpcSubscriber<AnotherInstanceStartedUpNotificationSubscriber,
             AnotherInstanceStartedUpNotification>();
 
         // Returns the same collection so further registrations can be chained.

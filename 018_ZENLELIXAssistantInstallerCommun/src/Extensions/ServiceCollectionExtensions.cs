@@ -27,10 +27,10 @@ public static class ServiceCollectionExtensions
         
         // Each subscriber is bound to the installer message type it handles; a report type without
         // a registration here is not relayed.
-        serviceCollection.AddIpcSubsciber<ProcessStartedNotificationSubscriber,ProcessStartedNotification>();
-        serviceCollection.AddIpcSubsciber<ProcessFailedNotificationSubscriber,ProcessFailedNotification>();
-        serviceCollection.AddIpcSubsciber<ProcessCompletedNotificationSubscriber,ProcessCompletedNotification>();
-        serviceCollection.AddIpcSubsciber<ProgressNotificationSubscriber,ProgressNotification>();
+        serviceCollection.AddIpcSubscriber<ProcessStartedNotificationSubscriber,ProcessStartedNotification>();
+        serviceCollection.AddIpcSubscriber<ProcessFailedNotificationSubscriber,ProcessFailedNotification>();
+        serviceCollection.AddIpcSubscriber<ProcessCompletedNotificationSubscriber,ProcessCompletedNotification>();
+        serviceCollection.AddIpcSubscriber<ProgressNotificationSubscriber,ProgressNotification>();
         return serviceCollection;
     }
 }

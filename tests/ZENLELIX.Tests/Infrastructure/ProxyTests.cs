@@ -22,7 +22,7 @@ public class ProxyTests
     [Fact]
     public async Task Only_an_enabled_proxy_that_could_be_read_is_put_on_the_handler()
     {
-        var services = new ServiceCollection().AddGloalHttpProxy<Settings>().AddHttpClient().BuildServiceProvider();
+        var services = new ServiceCollection().AddGlobalHttpProxy<Settings>().AddHttpClient().BuildServiceProvider();
         var configurator = services.GetRequiredService<IHttpClientHandlerProxyConfigurator>();
 
         Settings.Current = new HttpProxySettings(true, new Uri("http://localhost:3128"), "user", new NetworkCredential("", "secret").SecurePassword);

@@ -17,10 +17,10 @@ public class InstallerProgramTests
 
     private static RecordingIpcServer CreateServer() => new(RecordingIpcServer.InstallerPipeName, services =>
     {
-        services.AddIpcSubsciber<RecordingSubscriber<ProcessStartedNotification>, ProcessStartedNotification>();
-        services.AddIpcSubsciber<RecordingSubscriber<ProcessCompletedNotification>, ProcessCompletedNotification>();
-        services.AddIpcSubsciber<RecordingSubscriber<ProcessFailedNotification>, ProcessFailedNotification>();
-        services.AddIpcSubsciber<RecordingSubscriber<ProgressNotification>, ProgressNotification>();
+        services.AddIpcSubscriber<RecordingSubscriber<ProcessStartedNotification>, ProcessStartedNotification>();
+        services.AddIpcSubscriber<RecordingSubscriber<ProcessCompletedNotification>, ProcessCompletedNotification>();
+        services.AddIpcSubscriber<RecordingSubscriber<ProcessFailedNotification>, ProcessFailedNotification>();
+        services.AddIpcSubscriber<RecordingSubscriber<ProgressNotification>, ProgressNotification>();
     });
 
     private static async Task<ProgramRun> StartConnectedInstallerAsync(RecordingIpcServer server, string connectionId)

@@ -25,7 +25,7 @@ public class IpcTests
             services.AddLogging();
             services.AddSingleton(Log);
             services.AddIpcClient(c => { c.PipeName = pipeName; c.AutoReconnect = false; });
-            services.AddIpcSubsciber<RecordingSubscriber<GetStatusNotification>, GetStatusNotification>();
+            services.AddIpcSubscriber<RecordingSubscriber<GetStatusNotification>, GetStatusNotification>();
             Services = services.BuildServiceProvider();
         }
 
@@ -36,7 +36,7 @@ public class IpcTests
     public async Task Server_routes_by_connection_id_between_several_clients()
     {
         var pipeName = "zenlelix-test-" + Guid.NewGuid().ToString("N");
-        await using var server = new RecordingIpcServer(pipeName, s => s.AddIpcSubsciber<RecordingSubscriber<ProcessStartedNotification>, ProcessStartedNotification>());
+        await using var server = new RecordingIpcServer(pipeName, s => s.AddIpcSubscriber<RecordingSubscriber<ProcessStartedNotification>, ProcessStartedNotification>());
         await server.Server.StartAsync();
         await using var clientA = new Client(pipeName);
         var clientB = new Client(pipeName);
@@ -86,7 +86,7 @@ public class IpcTests
     {
         var log = new MessageLog();
         var services = new ServiceCollection().AddLogging().AddSingleton(log).AddIpcServer(_ => { })
-            .AddIpcSubsciber<RecordingSubscriber<GetStatusNotification>, GetStatusNotification>()
+            .AddIpcSubscriber<RecordingSubscriber<GetStatusNotification>, GetStatusNotification>()
             .BuildServiceProvider();
         var handler = services.GetRequiredService<IIpcMessageHandler>();
         var serializer = services.GetRequiredService<IPipeMessageSerializer>();

@@ -40,7 +40,7 @@ public static class ServiceCollectionExtensions
   public static IServiceCollection AddAssistantInfrastructureServices(this IServiceCollection serviceCollection)
   {
     // The proxy is registered with ProxySettingsService as its settings source.
-    serviceCollection.AddGloalHttpProxy<ProxySettingsService>();
+    serviceCollection.AddGlobalHttpProxy<ProxySettingsService>();
     serviceCollection.AddCommandExecutor();
     serviceCollection.AddRegistryPathFinder();
     serviceCollection.AddFileDownloader();
