@@ -19,7 +19,7 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
     private readonly IServiceProvider _serviceProvider;
     private readonly IIpcMessageHandler _messageHandler;
     private readonly IPipeMessageSerializer _pipeMessageSerializer;
-    private readonly IOptions<IcpClientConfiguration> _configuration;
+    private readonly IOptions<IpcClientConfiguration> _configuration;
 
     private PipeMessage? _lastPipeMessage;
     private volatile bool _isDisconnectRequested;
@@ -28,7 +28,7 @@ internal class IpcClient : IIpcClient, IIpcClientPublishingChannel
     /// Communication guid for communication with server. Client should not receive published messages without ConnectionId
     /// </summary>
     public string? ConnectionId { get; private set; }
-    public IpcClient(ILogger<IpcClient> logger, IServiceProvider serviceProvider, IIpcMessageHandler messageHandler, IPipeMessageSerializer pipeMessageSerializer, IOptions<IcpClientConfiguration> configuration)
+    public IpcClient(ILogger<IpcClient> logger, IServiceProvider serviceProvider, IIpcMessageHandler messageHandler, IPipeMessageSerializer pipeMessageSerializer, IOptions<IpcClientConfiguration> configuration)
     {
         _logger = logger;
         _serviceProvider = serviceProvider;

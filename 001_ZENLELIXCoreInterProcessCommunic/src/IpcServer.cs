@@ -19,11 +19,11 @@ internal class IpcServer : IIpcServer, IIpcServerPublishingChannel
     private readonly PipeServer<PipeMessage> _pipeServer;
     private readonly ILogger<IpcServer> _logger;
     private readonly IIpcMessageHandler _messageHandler;
-    private readonly IOptions<IcpServerConfiguration> _configuration;
+    private readonly IOptions<IpcServerConfiguration> _configuration;
     private readonly ConcurrentDictionary<string, PipeConnection<PipeMessage>> _clientConnections = new();
     private readonly ConcurrentDictionary<string, TaskCompletionSource> _clientConnectionsWaiters = new();
 
-    public IpcServer(ILogger<IpcServer> logger, IIpcMessageHandler messageHandler, IOptions<IcpServerConfiguration> configuration)
+    public IpcServer(ILogger<IpcServer> logger, IIpcMessageHandler messageHandler, IOptions<IpcServerConfiguration> configuration)
     {
         _logger = logger;
         _messageHandler = messageHandler;

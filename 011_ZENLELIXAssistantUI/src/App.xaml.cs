@@ -200,7 +200,7 @@ public partial class App
             .AddAssistantMessaging()
             .AddAuth()
             .AddInstallerCommunication(
-                icpServerConfiguration =>
+                ipcServerConfiguration =>
                 {
                     // Binding fails with an exception if the IpcServerSettings section is missing,
                     // because ipcServerSettings is then null.
@@ -208,9 +208,9 @@ public partial class App
                         .GetSection(nameof(IpcServerSettings))
                         .Get<IpcServerSettings>();
 
-                    icpServerConfiguration.PipeName = ipcServerSettings.PipeName;
+                    ipcServerConfiguration.PipeName = ipcServerSettings.PipeName;
                 })
-            .AddZenlelixAssistantInternalCommunicationClient(icpClientConfiguration =>
+            .AddZenlelixAssistantInternalCommunicationClient(ipcClientConfiguration =>
             {
                 IpcServerSettings ipcServerSettings = configuration
                     .GetSection(nameof(IpcServerSettings))
@@ -218,10 +218,10 @@ public partial class App
 
                 // The client shares the server's pipe name, so a second instance reaches the pipe
                 // the first instance is listening on.
-                icpClientConfiguration.PipeName = ipcServerSettings.PipeName;
+                ipcClientConfiguration.PipeName = ipcServerSettings.PipeName;
                 // The client only forwards startup arguments once and then the process exits, so
                 // it does not try to reconnect.
-                icpClientConfiguration.AutoReconnect = false;
+                ipcClientConfiguration.AutoReconnect = false;
             });
 
         services.AddSingleton<RuntimeSettings.IRuntimeSettingsService, RuntimeSettingsService>();

@@ -18,9 +18,9 @@ public static class ServiceCollectionExtensions
         return serviceCollection;
     }
 
-    public static IServiceCollection AddIpcServer(this IServiceCollection serviceCollection, Action<IcpServerConfiguration> configuration)
+    public static IServiceCollection AddIpcServer(this IServiceCollection serviceCollection, Action<IpcServerConfiguration> configuration)
     {
-        serviceCollection.Configure<IcpServerConfiguration>(configuration);
+        serviceCollection.Configure<IpcServerConfiguration>(configuration);
         serviceCollection.AddIpc();
         serviceCollection.AddSingleton<IpcServer>();
         serviceCollection.AddSingleton<IIpcServer>(o => o.GetRequiredService<IpcServer>());
@@ -29,9 +29,9 @@ public static class ServiceCollectionExtensions
         return serviceCollection;
     }
 
-    public static IServiceCollection AddIpcClient(this IServiceCollection serviceCollection, Action<IcpClientConfiguration> configuration)
+    public static IServiceCollection AddIpcClient(this IServiceCollection serviceCollection, Action<IpcClientConfiguration> configuration)
     {
-        serviceCollection.Configure<IcpClientConfiguration>(configuration);
+        serviceCollection.Configure<IpcClientConfiguration>(configuration);
         serviceCollection.AddIpc();
         serviceCollection.AddSingleton<IpcClient>();
         serviceCollection.AddSingleton<IIpcClient>(o => o.GetRequiredService<IpcClient>());

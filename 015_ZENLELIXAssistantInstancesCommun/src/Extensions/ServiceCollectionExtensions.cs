@@ -13,7 +13,7 @@ public static class ServiceCollectionExtensions
     /// each notification type, so both message kinds are passed on inside the app.
     /// </summary>
     public static IServiceCollection AddZenlelixAssistantInternalCommunicationClient(this IServiceCollection serviceCollection,
-        Action<IcpClientConfiguration> configuration)
+        Action<IpcClientConfiguration> configuration)
     {
         // Client
         serviceCollection.AddIpcClient(configuration);

@@ -16,7 +16,7 @@ public static class ServiceCollectionExtensions
     /// Registers the IPC server, installer launcher, publisher and discovery service, plus the
     /// subscribers that relay installer reports into the app.
     /// </summary>
-    public static IServiceCollection AddInstallerCommunication(this IServiceCollection serviceCollection, Action<IcpServerConfiguration> configuration)
+    public static IServiceCollection AddInstallerCommunication(this IServiceCollection serviceCollection, Action<IpcServerConfiguration> configuration)
     {
         serviceCollection.AddIpcServer(configuration);
         serviceCollection.AddTransient<IZenlelixInstallerStarter, ZenlelixInstallerStarter>();

@@ -1,6 +1,6 @@
 namespace ZENLELIX.Core.InterProcessCommunication.Configuration;
 
-public class IcpClientConfiguration
+public class IpcClientConfiguration
 {
     public string PipeName { get; set; } = "default-pipe";
     public int ReconnectIntervalMs = 500;//ms

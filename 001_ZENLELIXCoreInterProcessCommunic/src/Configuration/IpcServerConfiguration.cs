@@ -1,6 +1,6 @@
 namespace ZENLELIX.Core.InterProcessCommunication.Configuration;
 
-public class IcpServerConfiguration
+public class IpcServerConfiguration
 {
     public string PipeName { get; set; } = "default-pipe";
 }
