@@ -16,7 +16,7 @@ namespace ZENLELIX.Assistant.Utilities.Extensions
 	{
 		/// <summary> Ensures that the URL passed to the HttpClient is masked before being logged to ensure that API Keys aren't in the logs </summary>
 		/// <param name="builder">The HttpClientBuilder to apply confidential logging to</param>
-		public static IHttpClientBuilder ConfigureConfidentailLogging(this IHttpClientBuilder builder)
+		public static IHttpClientBuilder ConfigureConfidentialLogging(this IHttpClientBuilder builder)
 		{
 			// remove standard client logging
 			IHttpClientBuilder removeLogger = builder.RemoveAllLoggers();

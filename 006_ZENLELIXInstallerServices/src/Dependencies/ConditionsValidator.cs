@@ -35,20 +35,20 @@ internal class ConditionsValidator : IConditionsValidator
             if (Version.TryParse(registryValue, out var registryVersion) && Version.TryParse(condition.ValueData, out var conditionVersion) ||
                     (Version.TryParse(registryValue.Replace("v", string.Empty), out registryVersion) && Version.TryParse(condition.ValueData.Replace("v", string.Empty), out conditionVersion)))
             {
-                return IsConditionFullfilled(condition.RunIf, registryVersion, conditionVersion);
+                return IsConditionFulfilled(condition.RunIf, registryVersion, conditionVersion);
             }
             else if (int.TryParse(registryValue, out var registryIntValue) && int.TryParse(condition.ValueData, out var conditionIntValue))
             {
-                return IsConditionFullfilled(condition.RunIf, registryIntValue, conditionIntValue);
+                return IsConditionFulfilled(condition.RunIf, registryIntValue, conditionIntValue);
             }
 
-            return IsConditionFullfilled(condition.RunIf, registryValue, condition.ValueData);
+            return IsConditionFulfilled(condition.RunIf, registryValue, condition.ValueData);
         });
         _logger.LogInformation("Comparison results " + string.Join(',', comparisonResults));
         return comparisonResults.All(conditionResult => conditionResult);
     }
 
-    private bool IsConditionFullfilled(RunIf condition, IComparable registryValue, IComparable conditionValue)
+    private bool IsConditionFulfilled(RunIf condition, IComparable registryValue, IComparable conditionValue)
     {
         return condition switch
         {

@@ -6,5 +6,5 @@ public interface IInstallationDependenciesService
 {
     Task<ProductDependencyInfo> GetDependencyInfoAsync(string dependencyId, CancellationToken ct = default);
 
-    Task<string> DownloadDependencyAsync(ProductDependencyInfo dependencyInfo, string targetFilePath, IProgress<int> progress, CancellationToken ct);
+    Task<string> DownloadDependencyAsync(ProductDependencyInfo dependencyInfo, string targetLocation, IProgress<int> progress, CancellationToken ct);
 }

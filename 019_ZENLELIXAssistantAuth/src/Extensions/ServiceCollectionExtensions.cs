@@ -44,7 +44,7 @@ public static class ServiceCollectionExtensions
             client.BaseAddress = new Uri(settings.BaseUri);
             client.Timeout = TimeSpan.FromSeconds(settings.TimeoutSeconds);
         })
-                          .ConfigureConfidentailLogging()
+                          .ConfigureConfidentialLogging()
                           .AddRetryPolicy();
 
         serviceCollection.AddSingleton<ISystemBrowserFactory, SystemBrowserFactory>();

@@ -46,6 +46,6 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.DownloadExe
         }
 
 		public Task Rollback() => throw new NotImplementedException();
-		public Task Cancell() => throw new NotImplementedException();
+		public Task Cancel() => throw new NotImplementedException();
 	}
 }

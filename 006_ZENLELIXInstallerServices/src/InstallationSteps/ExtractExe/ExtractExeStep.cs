@@ -29,7 +29,7 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.ExtractExe
             await _commandExecutor.ExecuteAsync(string.Format(COMMAND, parameters.ExePath, parameters.OutputDirectory), ct);
         }
 
-        public Task Cancell() => throw new NotImplementedException();
+        public Task Cancel() => throw new NotImplementedException();
 		public Task Rollback() => throw new NotImplementedException();
 	}
 }

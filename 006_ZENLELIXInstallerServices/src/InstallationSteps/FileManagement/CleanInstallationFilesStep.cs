@@ -33,7 +33,7 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.FileManagement
             }
         }
 
-        public Task Cancell() => throw new NotImplementedException();
+        public Task Cancel() => throw new NotImplementedException();
         public Task Rollback() => throw new NotImplementedException();
     }
 }

@@ -34,6 +34,6 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.FileManagement
 		}
 
 		public Task Rollback() => throw new NotImplementedException();
-		public Task Cancell() => throw new NotImplementedException();
+		public Task Cancel() => throw new NotImplementedException();
 	}
 }

@@ -77,6 +77,6 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.InstallDependencies
 		}
 
 		public Task Rollback() => throw new NotImplementedException();
-		public Task Cancell() => throw new NotImplementedException();
+		public Task Cancel() => throw new NotImplementedException();
 	}
 }

@@ -21,7 +21,7 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.InstallMsi
 
         public string Name { get; private set; }
 
-        public Task Cancell() => throw new NotImplementedException();
+        public Task Cancel() => throw new NotImplementedException();
         public Task Rollback() => throw new NotImplementedException();
 
         public async Task PerformAsync(InstallMsiStepParameters parameters, string id, CancellationToken ct = default)

@@ -9,7 +9,7 @@ public interface IInstallationStep<TParameters> : IInstallationStep
 {
     Task PerformAsync(TParameters parameters, string id, CancellationToken ct = default);
 
-    Task Cancell();
+    Task Cancel();
 
     Task Rollback();
 }
@@ -18,7 +18,7 @@ public interface IInstallationStep<TParameters, TOutput> : IInstallationStep
 {
     Task<TOutput> PerformAsync(TParameters parameters, string id, CancellationToken ct = default);
 
-    Task Cancell();
+    Task Cancel();
 
     Task Rollback();
 }

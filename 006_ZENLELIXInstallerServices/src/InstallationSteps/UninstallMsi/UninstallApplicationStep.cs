@@ -74,7 +74,7 @@ internal class UninstallApplicationStep : IInstallationStep<UninstallApplication
     }
 
     /// <inheritdoc/>
-    public Task Cancell()
+    public Task Cancel()
     {
         throw new NotImplementedException();
     }

@@ -35,6 +35,6 @@ namespace ZENLELIX.Installer.Services.InstallationSteps.UninstallMsi
         }
 
         public Task Rollback() => throw new NotImplementedException();
-        public Task Cancell() => throw new NotImplementedException();
+        public Task Cancel() => throw new NotImplementedException();
     }
 }

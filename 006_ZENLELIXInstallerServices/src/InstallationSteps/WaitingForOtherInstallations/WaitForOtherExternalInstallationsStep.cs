@@ -19,7 +19,7 @@ internal class WaitForOtherExternalInstallationsStep : IInstallationStep<WaitFor
     /// <summary>
     /// Interval between checks of the Windows Installer mutex while another install is running.
     /// </summary>
-    private static TimeSpan POOL_INTERVAL = TimeSpan.FromSeconds(5);
+    private static TimeSpan POLL_INTERVAL = TimeSpan.FromSeconds(5);
     /// <summary>
     /// Windows Installer holds this global mutex while any MSI transaction runs.
     /// </summary>
@@ -56,12 +56,12 @@ internal class WaitForOtherExternalInstallationsStep : IInstallationStep<WaitFor
                 return;
             }
 
-            await Task.Delay(POOL_INTERVAL, ct);
+            await Task.Delay(POLL_INTERVAL, ct);
         }
     }
 
     /// <inheritdoc/>
-    public Task Cancell()
+    public Task Cancel()
     {
         throw new NotImplementedException();
     }

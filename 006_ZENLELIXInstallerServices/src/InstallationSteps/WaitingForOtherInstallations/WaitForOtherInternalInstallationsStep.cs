@@ -72,7 +72,7 @@ internal class WaitForOtherInternalInstallationsStep : IInstallationStep<WaitFor
     }
 
     /// <inheritdoc/>
-    public Task Cancell()
+    public Task Cancel()
     {
         throw new NotImplementedException();
     }

@@ -14,7 +14,7 @@ public static class ServiceCollectionExtensions
     /// Registers no IFileInfoService, which FileDownloader needs, so also call AddFileDownloader or
     /// register it elsewhere.
     /// </summary>
-    public static IServiceCollection AddCommonUtilites(this IServiceCollection serviceCollection)
+    public static IServiceCollection AddCommonUtilities(this IServiceCollection serviceCollection)
     {
         // Adding the same service twice registers two descriptors; resolving takes the last one.
         serviceCollection.AddTransient<IFileDownloader, FileDownloader>();

@@ -88,7 +88,7 @@ public static class ServiceCollectionExtensions
                     client.BaseAddress = new Uri(productsClientSettings.BaseUri);
                     client.Timeout = TimeSpan.FromSeconds(productsClientSettings.TimeoutSeconds);
                   })
-                .ConfigureConfidentailLogging()
+                .ConfigureConfidentialLogging()
                 .AddHttpMessageHandler(serviceProvider =>
                 {
                   // Handlers wrap in the order they are added, with the first one outermost. A
@@ -116,7 +116,7 @@ public static class ServiceCollectionExtensions
                          client.BaseAddress = new Uri(productsClientSettings.BaseUri);
                          client.Timeout = TimeSpan.FromSeconds(productsClientSettings.TimeoutSeconds);
                        })
-                     .ConfigureConfidentailLogging()
+                     .ConfigureConfidentialLogging()
                      .AddHttpMessageHandler(serviceProvider =>
                      {
                        return serviceProvider.GetRequiredService<Auth0IdParameterClientHandler>();
