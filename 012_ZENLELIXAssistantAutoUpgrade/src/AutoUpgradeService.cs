@@ -63,14 +63,14 @@ internal class AutoUpgradeService : IAutoUpgradeService
     /// Picks the highest version among release, and, when the settings allow, pre-release and
     /// development builds; a channel only wins if strictly higher than the one chosen before it.
     /// </summary>
-    public async Task<Result<AutoUpgradeInfo>> IsAutoUpgradeAvailableAsync(string? installatioStepId = null,
+    public async Task<Result<AutoUpgradeInfo>> IsAutoUpgradeAvailableAsync(string? installationStepId = null,
         CancellationToken ct = default)
     {
         return await m_ResultProvider.TryAsync(async () =>
         {
-            if (installatioStepId != null)
+            if (installationStepId != null)
             {
-                await m_ProgressNotifier.PublishAsync(new Progress(installatioStepId, "Checking for upgrades"));
+                await m_ProgressNotifier.PublishAsync(new Progress(installationStepId, "Checking for upgrades"));
             }
 
             // An empty relative URI requests the client's base address itself, so the config lives
@@ -148,14 +148,12 @@ internal class AutoUpgradeService : IAutoUpgradeService
 
             // When nothing is newer, the version may still be set but the type is None and the URI
             // empty; callers should use ShouldDownload.
-            AutoUpgradeInfo autoUpgradeInfo = new AutoUpgradeInfo(packageType, availableVersion, currentVersion,
+            return new AutoUpgradeInfo(packageType, availableVersion, currentVersion,
                 downloadUri);
-
-            return autoUpgradeInfo;
         }, "FailedToCheckUpgradeAvailability", "Could not check upgrade availability");
     }
 
-    public async Task<Result<string>> DownloadUpgradeAsync(string installatioStepId, string uri,
+    public async Task<Result<string>> DownloadUpgradeAsync(string installationStepId, string uri,
         CancellationToken ct = default)
     {
         return await m_ResultProvider.TryAsync(async () =>
@@ -164,7 +162,7 @@ internal class AutoUpgradeService : IAutoUpgradeService
             // the downloader and exceptions in it are not caught by TryAsync.
             Action<int> progressAction = async progress =>
             {
-                await m_ProgressNotifier.PublishAsync(new Progress(installatioStepId,
+                await m_ProgressNotifier.PublishAsync(new Progress(installationStepId,
                     $"Downloading upgrade {Path.GetFileName(uri)}",
                     progress));
             };
@@ -192,12 +190,12 @@ internal class AutoUpgradeService : IAutoUpgradeService
     /// Schedules the restart before starting deployment, because ForceApplicationShutdown closes
     /// this process while the update is applied.
     /// </summary>
-    public async Task<Result> ScheduleUpgradeAsync(string installatioStepId, string msixFilePath,
+    public async Task<Result> ScheduleUpgradeAsync(string installationStepId, string msixFilePath,
         CancellationToken ct = default)
     {
         return await m_ResultProvider.TryAsync(async () =>
         {
-            await m_ProgressNotifier.PublishAsync(new Progress(installatioStepId, "Applying upgrade"));
+            await m_ProgressNotifier.PublishAsync(new Progress(installationStepId, "Applying upgrade"));
             m_ApplicationRestartScheduler.ScheduleRestart();
             await m_PackageManger.UpdatePackageAsync(new Uri(msixFilePath), [],
                 Windows.Management.Deployment.DeploymentOptions.ForceApplicationShutdown);

@@ -20,9 +20,6 @@ internal class PackageManger : IPackageManger
         DeploymentOptions deploymentOptions)
     {
         PackageManager packageManager = new();
-        Windows.Foundation.IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> deploymentOperation
-            = packageManager.UpdatePackageAsync(packageUri, dependencyPackageUris, deploymentOptions);
-
-        await deploymentOperation;
+        await packageManager.UpdatePackageAsync(packageUri, dependencyPackageUris, deploymentOptions);
     }
 }

@@ -10,15 +10,15 @@ namespace ZENLELIX.Assistant.Installer.Communication.Subscribers;
 /// </summary>
 internal class ProcessFailedNotificationSubscriber : IIpcSubscriber<ZENLELIX.Installer.Messages.ProcessFailedNotification>
 {
-    private readonly IPublisher<ProcessFailed> m_installationCompletedPublisher;
+    private readonly IPublisher<ProcessFailed> m_installationFailedPublisher;
 
-    public ProcessFailedNotificationSubscriber(IPublisher<ProcessFailed> _installationCompletedPublisher)
+    public ProcessFailedNotificationSubscriber(IPublisher<ProcessFailed> _installationFailedPublisher)
     {
-        m_installationCompletedPublisher = _installationCompletedPublisher;
+        m_installationFailedPublisher = _installationFailedPublisher;
     }
     
     public async Task OnMessageReceivedAsync(ZENLELIX.Installer.Messages.ProcessFailedNotification message, string connectionId)
     {
-        await m_installationCompletedPublisher.PublishAsync(new ProcessFailed(connectionId, message.ProductId, message.ProductName, message.MajorVersion));
+        await m_installationFailedPublisher.PublishAsync(new ProcessFailed(connectionId, message.ProductId, message.ProductName, message.MajorVersion));
     }
 }

@@ -10,14 +10,14 @@ namespace ZENLELIX.Assistant.Installer.Communication.Subscribers;
 /// </summary>
 internal class ProcessStartedNotificationSubscriber : IIpcSubscriber<ZENLELIX.Installer.Messages.ProcessStartedNotification>
 {
-    private readonly IPublisher<ProcessStarted> m_installationCompletedPublisher;
+    private readonly IPublisher<ProcessStarted> m_installationStartedPublisher;
 
-    public ProcessStartedNotificationSubscriber(IPublisher<ProcessStarted> _installationCompletedPublisher)
+    public ProcessStartedNotificationSubscriber(IPublisher<ProcessStarted> _installationStartedPublisher)
     {
-        m_installationCompletedPublisher = _installationCompletedPublisher;
+        m_installationStartedPublisher = _installationStartedPublisher;
     }
     public async Task OnMessageReceivedAsync(ZENLELIX.Installer.Messages.ProcessStartedNotification message, string connectionId)
     {
-        await m_installationCompletedPublisher.PublishAsync(new ProcessStarted(connectionId, message.ProductId, message.ProductName, message.MajorVersion));
+        await m_installationStartedPublisher.PublishAsync(new ProcessStarted(connectionId, message.ProductId, message.ProductName, message.MajorVersion));
     }
 }

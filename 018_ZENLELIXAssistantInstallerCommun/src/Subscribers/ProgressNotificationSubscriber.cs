@@ -11,15 +11,15 @@ namespace ZENLELIX.Assistant.Installer.Communication.Subscribers;
 /// </summary>
 public class ProgressNotificationSubscriber : IIpcSubscriber<ProgressNotification>
 {
-    private readonly IPublisher<Progress> m_installationCompletedPublisher;
+    private readonly IPublisher<Progress> m_progressPublisher;
 
-    public ProgressNotificationSubscriber(IPublisher<Progress> _installationCompletedPublisher)
+    public ProgressNotificationSubscriber(IPublisher<Progress> _progressPublisher)
     {
-        m_installationCompletedPublisher = _installationCompletedPublisher;
+        m_progressPublisher = _progressPublisher;
     }
     public async Task OnMessageReceivedAsync(ProgressNotification message, string connectionId)
     {
-        await m_installationCompletedPublisher.PublishAsync(new Progress(connectionId,
+        await m_progressPublisher.PublishAsync(new Progress(connectionId,
             message.InstallationStep,
             message.InstallationPhase,
             message.HasInstallationProgress,

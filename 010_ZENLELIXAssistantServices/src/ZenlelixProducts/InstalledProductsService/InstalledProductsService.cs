@@ -63,14 +63,14 @@ internal class InstalledProductsService : IInstalledProductsService
   /// </summary>
   private async Task<List<Product>> GetInstalledProducts()
   {
-    var regisrtyEntries = _productRegistryFinder.GetInstalledProductsRegistryEntries().ToList();
+    var registryEntries = _productRegistryFinder.GetInstalledProductsRegistryEntries().ToList();
 
     var productsServiceResponse = await _allProductsService.GetAsync();
     var allProducts = productsServiceResponse.Products;
     // A catalogue product counts as installed only when a registry entry has the same name and the
     // exact same Version string. Registry entries with no catalogue match are ignored.
     var installedProducts = allProducts.Where(product =>
-                                                regisrtyEntries.Any(entry => entry.Name == product.ProductName &&
+                                                registryEntries.Any(entry => entry.Name == product.ProductName &&
                                                                              entry.Version == product.Version))
                                        .ToList();
 

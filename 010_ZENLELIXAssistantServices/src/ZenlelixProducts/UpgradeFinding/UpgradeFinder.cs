@@ -21,13 +21,13 @@ internal class UpgradeFinder : IUpgradeFinder
 
     // The comparison is strictly greater, so the product's own version is excluded. For example,
     // 5.2 gets 5.3 and 5.10 but not 6.0.
-    var minorUgrades = allProducts.Where(product =>
+    var minorUpgrades = allProducts.Where(product =>
                                            product.ProductName == zenlelixProduct.ProductName &&
                                            product.VersionParsed != null &&
                                            product.VersionParsed.Major == zenlelixProduct.VersionParsed.Major &&
                                            product.VersionParsed > zenlelixProduct.VersionParsed);
 
-    return minorUgrades.OrderBy(x => x.VersionParsed);
+    return minorUpgrades.OrderBy(x => x.VersionParsed);
   }
 
   /// <summary>
@@ -41,11 +41,11 @@ internal class UpgradeFinder : IUpgradeFinder
 
     // Any higher major counts, whatever its minor, so 5.2 gets 6.0 and 7.1. The result is lazy
     // over allProducts and sorted ascending.
-    var majorUgrades = allProducts.Where(product =>
+    var majorUpgrades = allProducts.Where(product =>
                                            product.ProductName == zenlelixProduct.ProductName &&
                                            product.VersionParsed != null &&
                                            product.VersionParsed.Major > zenlelixProduct.VersionParsed.Major);
 
-    return majorUgrades.OrderBy(x => x.VersionParsed);
+    return majorUpgrades.OrderBy(x => x.VersionParsed);
   }
 }

@@ -40,11 +40,11 @@ internal static class PInvoke
     {
         // Pinning keeps the string from moving while native code reads it; a .NET string is
         // null-terminated, so the pointer is a valid wide C string.
-        fixed (char* pwzCommandline2 = pwzCommandline)
+        fixed (char* pwzCommandlineLocal = pwzCommandline)
         {
             // The HRESULT goes back to the caller unchanged; a failed registration is not raised
             // as an exception here.
-            global::Windows.Win32.Foundation.HRESULT __result = RegisterApplicationRestart((global::Windows.Win32.Foundation.PCWSTR)pwzCommandline2, dwFlags);
+            global::Windows.Win32.Foundation.HRESULT __result = RegisterApplicationRestart((global::Windows.Win32.Foundation.PCWSTR)pwzCommandlineLocal, dwFlags);
 
             return __result;
         }
