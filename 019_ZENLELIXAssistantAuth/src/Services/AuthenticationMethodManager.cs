@@ -5,8 +5,7 @@ namespace ZENLELIX.Assistant.Auth.Services;
 internal class AuthenticationMethodManager : IAuthenticationMethodManager
 {
     /// <summary>
-    /// Holds the sign-in method chosen for the session; the shown code has no rule for when it may
-    /// be set.
+    /// Holds the sign-in method chosen for the session.
     /// </summary>
-    public AuthenticationMethod AuhtenticationMethod { get; set; }
+    public AuthenticationMethod AuthenticationMethod { get; set; }
 }

@@ -33,7 +33,7 @@ public class AuthenticationService : IAuthenticationService
     private readonly IPortProvider freePortProvider;
     private readonly IRefreshTokenStorage refreshTokenStorage;
     private readonly IOptions<Auth0Settings> auth0Options;
-    private readonly IOptions<BrowserAuthenticationSettings> browserAuhtSettings;
+    private readonly IOptions<BrowserAuthenticationSettings> browserAuthSettings;
     private readonly IOptions<RedirectUriMapSettings> redirectUriMapSettings;
     private readonly IRedirectUriMapService redirectUriMapService;
     private readonly ITelemetryEngine telemetryEngine;
@@ -46,7 +46,7 @@ public class AuthenticationService : IAuthenticationService
     public AuthenticationService(IPortProvider _freePortProvider,
                                 IRefreshTokenStorage _refreshTokenStorage,
                                 IOptions<Auth0Settings> _auth0Options,
-                                IOptions<BrowserAuthenticationSettings> _browserAuhtSettings,
+                                IOptions<BrowserAuthenticationSettings> _browserAuthSettings,
                                 IOptions<RedirectUriMapSettings> _redirectUriMapSettings,
                                 IRedirectUriMapService _redirectUriMapService,
                                 ITelemetryEngine _telemetryEngine,
@@ -58,7 +58,7 @@ public class AuthenticationService : IAuthenticationService
         freePortProvider = _freePortProvider;
         refreshTokenStorage = _refreshTokenStorage;
         auth0Options = _auth0Options;
-        browserAuhtSettings = _browserAuhtSettings;
+        browserAuthSettings = _browserAuthSettings;
         redirectUriMapSettings = _redirectUriMapSettings;
         redirectUriMapService = _redirectUriMapService;
         telemetryEngine = _telemetryEngine;
@@ -104,7 +104,7 @@ public class AuthenticationService : IAuthenticationService
         {
             // The port is only checked as free at this moment, so another process can still take
             // it before the listener binds.
-            var portResult = freePortProvider.GetFreePort(browserAuhtSettings.Value.PortPool);
+            var portResult = freePortProvider.GetFreePort(browserAuthSettings.Value.PortPool);
             if (portResult.IsFailed)
             {
                 return portResult.ToResult();
@@ -152,9 +152,9 @@ public class AuthenticationService : IAuthenticationService
             // failure page either way. Each success parameter takes its value from the named claim
             // in the new identity token.
             var redirectResult = loginResult.Value.IsError
-                ? await listener.RedirectAsync(browserAuhtSettings.Value.RedirectUriFailed)
-                : await listener.RedirectAsync(QueryHelpers.AddQueryString(browserAuhtSettings.Value.RedirectUriSuccess,
-                        browserAuhtSettings.Value.RedirectUriSuccessParameters.ToDictionary(k => k.ParameterName, k => loginResult.Value.IdentityToken.GetClaimValue(k.ClaimName))));
+                ? await listener.RedirectAsync(browserAuthSettings.Value.RedirectUriFailed)
+                : await listener.RedirectAsync(QueryHelpers.AddQueryString(browserAuthSettings.Value.RedirectUriSuccess,
+                        browserAuthSettings.Value.RedirectUriSuccessParameters.ToDictionary(k => k.ParameterName, k => loginResult.Value.IdentityToken.GetClaimValue(k.ClaimName))));
 
             if (redirectResult.IsFailed)
             {
@@ -186,7 +186,7 @@ public class AuthenticationService : IAuthenticationService
         // Logout uses the local address directly and never tries to map a host name.
         using var listener = serviceProvider.GetRequiredService<ILoopbackListener>();
 
-        var portResult = freePortProvider.GetFreePort(browserAuhtSettings.Value.PortPool);
+        var portResult = freePortProvider.GetFreePort(browserAuthSettings.Value.PortPool);
         if (portResult.IsFailed)
         {
             return portResult.ToResult();
@@ -225,9 +225,9 @@ public class AuthenticationService : IAuthenticationService
         // The success page gets its claims from the identity token still held in memory, so the
         // tokens are cleared only after this redirect.
         var redirectResult = logoutResult.Value == BrowserResultType.Success
-            ? await listener.RedirectAsync(QueryHelpers.AddQueryString(browserAuhtSettings.Value.RedirectUriLogoutSuccess,
-                            browserAuhtSettings.Value.RedirectUriSuccessParameters.ToDictionary(k => k.ParameterName, k => IdToken.GetClaimValue(k.ClaimName))))
-            : await listener.RedirectAsync(browserAuhtSettings.Value.RedirectUriLogoutFailed);
+            ? await listener.RedirectAsync(QueryHelpers.AddQueryString(browserAuthSettings.Value.RedirectUriLogoutSuccess,
+                            browserAuthSettings.Value.RedirectUriSuccessParameters.ToDictionary(k => k.ParameterName, k => IdToken.GetClaimValue(k.ClaimName))))
+            : await listener.RedirectAsync(browserAuthSettings.Value.RedirectUriLogoutFailed);
 
         if (redirectResult.IsFailed)
         {

@@ -71,22 +71,22 @@ internal class SystemBrowserFactory : ISystemBrowserFactory
 
     private static string? GetDefaultBrowserExePath()
     {
-        string defaultBrowserExePath;
+        string defaultBrowserProgId;
         using (var userChoiceKey = Registry.CurrentUser.OpenSubKey(USER_CHOICE_BROWSER_REG_PATH))
         {
             // A missing key or value becomes null, and null means no default browser is set.
-            defaultBrowserExePath = userChoiceKey?.GetValue(USER_CHOICE_BROWSER_REG_KEY)?.ToString()!;
+            defaultBrowserProgId = userChoiceKey?.GetValue(USER_CHOICE_BROWSER_REG_KEY)?.ToString()!;
         }
 
         // if user default browser hasn't been determined
-        if (defaultBrowserExePath is null)
+        if (defaultBrowserProgId is null)
         {
             return null;
         }
 
         // using UserChoice key we can get Prog to find executable
         string browserExeCommand;
-        using (var browserExeKey = Registry.ClassesRoot.OpenSubKey(string.Format(null, USER_CHOICE_BROWSER_COMMAND_KEY, defaultBrowserExePath)))
+        using (var browserExeKey = Registry.ClassesRoot.OpenSubKey(string.Format(null, USER_CHOICE_BROWSER_COMMAND_KEY, defaultBrowserProgId)))
         {
             browserExeCommand = browserExeKey?.GetValue(null)?.ToString()!;
         }

@@ -54,7 +54,7 @@ internal class UninstallApplicationStep : IInstallationStep<UninstallApplication
 
         await _progressNotifier.PublishAsync(new ProgressNotification(Name), ct);
 
-        if (_msiProductGuidProvider.TyrGetProductGuid(productId, out string productGuid))
+        if (_msiProductGuidProvider.TryGetProductGuid(productId, out string productGuid))
         {
             // An unparsable GUID is skipped silently and the step reports success without running
             // msiexec.

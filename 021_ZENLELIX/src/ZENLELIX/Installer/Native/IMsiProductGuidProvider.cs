@@ -13,5 +13,5 @@ public interface IMsiProductGuidProvider
     /// <param name="productName">Name of the product to get GUID for.</param> 
     /// <param name="productGuid">Product GUID if it exists. Empty if it doesn't.</param>
     /// <returns><see langword="true"/> if product's GUID in the file registry exists. Otherwise, <see langword="false"/>.</returns>
-    bool TyrGetProductGuid(string productName, [NotNullWhen(true)] out string? productGuid);
+    bool TryGetProductGuid(string productName, [NotNullWhen(true)] out string? productGuid);
 }

@@ -85,7 +85,7 @@ public class MsiInstaller : IMsiInstaller
             unsafe
             {
                 fixed (char* pMsiPath = msiPath)
-                fixed (char* pArgments = arguments)
+                fixed (char* pArguments = arguments)
                 fixed (char* pLoggingPath = GetInstallationLogPath(msiPath))
                 {
                     // Logging has to be enabled before MsiInstallProduct, because the log setting
@@ -104,7 +104,7 @@ public class MsiInstaller : IMsiInstaller
                         INSTALLLOGMODE.INSTALLLOGMODE_COMMONDATA, new PCWSTR(pLoggingPath), 0u);
 
                     // Install the package
-                    uint returnCode = PInvoke.MsiInstallProduct(new PCWSTR(pMsiPath), new PCWSTR(pArgments));
+                    uint returnCode = PInvoke.MsiInstallProduct(new PCWSTR(pMsiPath), new PCWSTR(pArguments));
 
                     // Success, including the success codes that ask for or start a reboot
                     // (3010, 1641), returns; any other result is a failure.

@@ -16,7 +16,7 @@ internal class MsiProductGuidProvider : IMsiProductGuidProvider
     private const string MSI_PRODUCT_NAME_PROPERTY = "ProductName";
 
     /// <inheritdoc />
-    public unsafe bool TyrGetProductGuid(string productName, [NotNullWhen(true)] out string? productGuid)
+    public unsafe bool TryGetProductGuid(string productName, [NotNullWhen(true)] out string? productGuid)
     {
         uint index = 0;
         productGuid = null;
@@ -60,18 +60,18 @@ internal class MsiProductGuidProvider : IMsiProductGuidProvider
         // On success MsiGetProductInfo writes back the character count excluding the null, so size
         // becomes the string length.
         uint size = 1024;
-        char[] productCodeChars = new char[size];
+        char[] propertyChars = new char[size];
 
-        fixed (char* propertyCharsPinned = productCodeChars)
+        fixed (char* propertyCharsPinned = propertyChars)
         {
-            var productCode2 = new PWSTR(propertyCharsPinned);
+            var propertyValue = new PWSTR(propertyCharsPinned);
             uint* sizePtr = &size;
 
             // A failed lookup, including a value longer than the 1024-character buffer, returns
             // null; that product then never matches and the enumeration moves on.
-            if (PInvoke.MsiGetProductInfo(productCode, property, productCode2, sizePtr) == 0)
+            if (PInvoke.MsiGetProductInfo(productCode, property, propertyValue, sizePtr) == 0)
             {
-                return new string(productCodeChars, 0, (int)size);
+                return new string(propertyChars, 0, (int)size);
             }
         }
 

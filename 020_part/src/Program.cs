@@ -14,10 +14,10 @@ class Program
 
         try
         {
-            string _agentVersion = args[0];
-            string _linkToZenlelixProGo = args[1];
+            string mapFromAddress = args[0];
+            string mapToAddress = args[1];
 
-            var line = "  " + _agentVersion + " " + _linkToZenlelixProGo;
+            var line = "  " + mapFromAddress + " " + mapToAddress;
 
             File.AppendAllText(filePath, line + Environment.NewLine);
 

@@ -11,5 +11,5 @@ public enum AuthenticationMethod
 
 public interface IAuthenticationMethodManager
 {
-    AuthenticationMethod AuhtenticationMethod { get; internal set; }
+    AuthenticationMethod AuthenticationMethod { get; internal set; }
 }
