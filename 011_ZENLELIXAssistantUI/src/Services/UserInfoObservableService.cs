@@ -48,7 +48,7 @@ internal class UserInfoObservableService : ObservableObject, IUserInfoObservable
     {
         // The weak registration does not keep this service alive; it receives messages only while
         // something else holds it.
-        WeakReferenceMessenger.Default.Register<ProductsOwnerChanged>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<ProductsOwnerChanged>(this, (recipient, message) =>
         {
             // Setters raise property change for bound views, so they are run on the UI thread.
             Application.Current.Dispatcher.Invoke(() =>

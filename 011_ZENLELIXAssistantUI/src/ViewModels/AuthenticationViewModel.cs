@@ -40,7 +40,7 @@ public partial class AuthenticationViewModel : ObservableObject
     private CancellationTokenSource _cts;
 
     private readonly IClientAwareTelemetry _clientAwareTelemetry;
-    private readonly IAuthenticationService _authenticationServeice;
+    private readonly IAuthenticationService _authenticationService;
     private readonly IPublisher<UserAuthenticated> _userAuthenticatedPublisher;
     private readonly IPersonalAccessTokenService _personalAccessTokenService;
 
@@ -52,7 +52,7 @@ public partial class AuthenticationViewModel : ObservableObject
     public IAsyncRelayCommand ChangeSettingsCommand { get; }
 
     public AuthenticationViewModel(
-        IAuthenticationService authenticationServeice,
+        IAuthenticationService authenticationService,
         IClientAwareTelemetry clientAwareTelemetry,
         IStateMachineTracker<AuthenticationState, AuthenticationTrigger> stateMachineTracker,
         ITelemetryEngine telemetryEngine,
@@ -68,7 +68,7 @@ public partial class AuthenticationViewModel : ObservableObject
         
         stateMachineTracker.Track(_stateMachine);
 
-        _authenticationServeice = authenticationServeice;
+        _authenticationService = authenticationService;
         _clientAwareTelemetry = clientAwareTelemetry;
 
         LoginInteractiveCommand = new AsyncRelayCommand(async () =>
@@ -169,7 +169,7 @@ public partial class AuthenticationViewModel : ObservableObject
 
         // Any AuthenticationRequest message logs the user out; TryChangeStateAsync is used so the
         // message is ignored outside LoggedIn.
-        WeakReferenceMessenger.Default.Register<AuthenticationRequest>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<AuthenticationRequest>(this, async (recipient, message) =>
         {
             await _stateMachine.TryChangeStateAsync(AuthenticationTrigger.Logout);
         });
@@ -179,15 +179,15 @@ public partial class AuthenticationViewModel : ObservableObject
     {
         // ConfigureAwait(true) keeps the continuation on the captured context for the state
         // changes that follow.
-        var loginResult = await _authenticationServeice.LoginSilentAsync().ConfigureAwait(true);
+        var loginResult = await _authenticationService.LoginSilentAsync().ConfigureAwait(true);
 
         if (loginResult.IsSuccess)
         {
             // The state changes to LoggedIn before other parts are told about the user, so
             // subscribers see the screen already signed in.
             await _stateMachine.TryChangeStateAsync(AuthenticationTrigger.LoginSucceeded);
-            await _userAuthenticatedPublisher.PublishAsync(new UserAuthenticated(_authenticationServeice.UserName ?? string.Empty));
-            _clientAwareTelemetry.SetClient(_authenticationServeice.UserName, _authenticationServeice.UserEmail);
+            await _userAuthenticatedPublisher.PublishAsync(new UserAuthenticated(_authenticationService.UserName ?? string.Empty));
+            _clientAwareTelemetry.SetClient(_authenticationService.UserName, _authenticationService.UserEmail);
         }
         else
         {
@@ -200,7 +200,7 @@ public partial class AuthenticationViewModel : ObservableObject
         // A new source per attempt; the command cancels the previous one through the shared field
         // before firing.
         var cts = _cts = new CancellationTokenSource();
-        var loginResult = await _authenticationServeice.LoginAsync(cts.Token).ConfigureAwait(true);
+        var loginResult = await _authenticationService.LoginAsync(cts.Token).ConfigureAwait(true);
         
         // No longer interactive --meaning this task has been canceled by user, so bail.
         if (cts.IsCancellationRequested)
@@ -218,8 +218,8 @@ public partial class AuthenticationViewModel : ObservableObject
                 Application.Current.MainWindow.BringToFront();
             });
 
-            await _userAuthenticatedPublisher.PublishAsync(new UserAuthenticated(_authenticationServeice.UserName ?? string.Empty));
-            _clientAwareTelemetry.SetClient(_authenticationServeice.UserName, _authenticationServeice.UserEmail);
+            await _userAuthenticatedPublisher.PublishAsync(new UserAuthenticated(_authenticationService.UserName ?? string.Empty));
+            _clientAwareTelemetry.SetClient(_authenticationService.UserName, _authenticationService.UserEmail);
         }
         else
         {
@@ -286,7 +286,7 @@ public partial class AuthenticationViewModel : ObservableObject
         {
             // Without a stored token the session is assumed to be OAuth and is signed out through
             // the authentication service.
-            await _authenticationServeice.LogoutAsync();
+            await _authenticationService.LogoutAsync();
             await _stateMachine.TryChangeStateAsync(AuthenticationTrigger.LogoutOAuthCompleted);
             Application.Current.Dispatcher.Invoke(() =>
             {

@@ -151,7 +151,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels
             SkipUpgradeCommand = new AsyncRelayCommand(async () => await _stateMachine.FireAsync(AutoUpgradeTrigger.SkipUpgrade),
                                                         () => _stateMachine.CanFire(AutoUpgradeTrigger.SkipUpgrade));
 
-            WeakReferenceMessenger.Default.Register<Progress>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<Progress>(this, (recipient, message) =>
             {
                 // One id is shared by the check, download and schedule calls, so only progress
                 // messages from this screen's operations update the model. Messages from other
@@ -165,7 +165,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels
             });
 
 
-            WeakReferenceMessenger.Default.Register<AutoUpgradeCheckRequest>(this, async (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<AutoUpgradeCheckRequest>(this, async (recipient, message) =>
             {
                 // External check requests are ignored unless this flag is set. They go through
                 // TryChangeStateAsync instead of FireAsync, unlike the commands.

@@ -79,7 +79,7 @@ public partial class MainWindowViewModel : ObservableObject
 
     private StateMachine<ApplicationState, ApplicationTrigger> _stateMachine;
 
-    public MainWindowViewModel(IAuthenticationService authenticationServeice,
+    public MainWindowViewModel(IAuthenticationService authenticationService,
         IClientAwareTelemetry clientAwareTelemetry,
         IStateMachineTracker<ApplicationState, ApplicationTrigger> stateMachineTracker,
         ITelemetryEngine telemetryEngine,
@@ -198,11 +198,11 @@ public partial class MainWindowViewModel : ObservableObject
 
         // WeakReferenceMessenger keeps this view model only weakly, so these registrations do not
         // keep it alive.
-        WeakReferenceMessenger.Default.Register<ProductsOwnerChanged>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<ProductsOwnerChanged>(this, (recipient, message) =>
         {
             Application.Current.Dispatcher.Invoke(() => CompanyName = message.ProductsOwner.Company);
         });
-        WeakReferenceMessenger.Default.Register<UserAuthenticated>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<UserAuthenticated>(this, async (recipient, message) =>
         {
             // The user name is set before the transition so it is already shown when the Running
             // or AutoUpgrade view appears.
@@ -211,45 +211,45 @@ public partial class MainWindowViewModel : ObservableObject
             // client guards above.
             await _stateMachine.TryChangeStateAsync(ApplicationTrigger.UserLoggedIn);
         });
-        WeakReferenceMessenger.Default.Register<AutoUpgradeCompleted>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<AutoUpgradeCompleted>(this, async (recipient, message) =>
         {
             // AutoUpgradeCompleted is only permitted from AutoUpgrade, where it leads to Running.
             await _stateMachine.TryChangeStateAsync(ApplicationTrigger.AutoUpgradeCompleted);
         });
 
-        WeakReferenceMessenger.Default.Register<ProxySettingsEditEnd>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<ProxySettingsEditEnd>(this, async (recipient, message) =>
         {
             await _stateMachine.TryChangeStateAsync(ApplicationTrigger.ProxySettingsClosed);
         });
 
-        WeakReferenceMessenger.Default.Register<ProxySettingsEditStart>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<ProxySettingsEditStart>(this, async (recipient, message) =>
         {
             // Proxy settings can be opened only from Authentication.
             await _stateMachine.TryChangeStateAsync(ApplicationTrigger.ProxySettingsOpened);
         });
         
-        WeakReferenceMessenger.Default.Register<AnotherInstanceStartedUp>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<AnotherInstanceStartedUp>(this, (recipient, message) =>
         {
             // A second launch only brings the existing window forward. The main window must exist
             // when this message arrives.
             Application.Current.Dispatcher.Invoke(() => Application.Current.MainWindow.BringToFront());
         });
 
-        WeakReferenceMessenger.Default.Register<AnotherInstanceStartedUpWithCustomUriParameters>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<AnotherInstanceStartedUpWithCustomUriParameters>(this, (recipient, message) =>
         {
             // The product name and version are stored for later use. No state transition happens
             // here.
             customUriStartupParametersService.SetParameters(new CustomUriStartupParameters(message.ProductName, message.ProductVersion));
         });
         
-        WeakReferenceMessenger.Default.Register<AvailableProductSelected>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<AvailableProductSelected>(this, (recipient, message) =>
         {
             // The tab selection follows the list in which a product was selected. Only the
             // matching flag is set here.
             IsAvailableProductsViewModelSelected = true;
         });
         
-        WeakReferenceMessenger.Default.Register<InstalledProductSelected>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<InstalledProductSelected>(this, (recipient, message) =>
         {
             IsInstalledProductsViewModelSelected = true;
         });

@@ -63,7 +63,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels
                 await _proxySettingsEditEndPublisher.PublishAsync(new ProxySettingsEditEnd());
             });
 
-            WeakReferenceMessenger.Default.Register<ProxySettingsEditStart>(this, async (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<ProxySettingsEditStart>(this, async (recipient, message) =>
             {
                 // Clears any message left over from an earlier edit session.
                 this.ErrorText = string.Empty;

@@ -12,10 +12,6 @@ namespace ZENLELIX.Assistant.UI.States.Authentication
         LogoutPatCompleted,
         ChangeAuthenticationMethodToPat,
         ChangeAuthenticationMethodToOAuth,
-        /// <summary>
-        /// The member name is spelled this way; renaming it changes any code or configuration that
-        /// refers to it by name.
-        /// </summary>
         UseAvailabePat
     }
 }

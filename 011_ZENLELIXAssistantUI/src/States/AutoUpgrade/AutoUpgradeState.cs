@@ -13,9 +13,6 @@ namespace ZENLELIX.Assistant.UI.States.AutoUpgrade
         UpgradeSkipped
     }
 
-    /// <summary>
-    /// Trigger enum kept in the same file as its state enum.
-    /// </summary>
     public enum AutoUpgradeTrigger
     {
         StartCheckingForUpgrade,

@@ -13,10 +13,6 @@ namespace ZENLELIX.Assistant.UI.States.Product
         Block,
         Unblock,
         ConfirmInstallation,
-        /// <summary>
-        /// Several trigger names are spelled this way; they have to match exactly wherever they are
-        /// used.
-        /// </summary>
         StaredUpWithCustomUriParameters,
         ResetStaredUpWithCustomUriParameters
     }

@@ -13,9 +13,6 @@ namespace ZENLELIX.Assistant.UI.States.Product
         FailedToUpdate,
         Updated,
         Blocked,
-        /// <summary>
-        /// Shares its spelling with the trigger of the same name.
-        /// </summary>
         StaredUpWithCustomUriParameters
     }
 }

@@ -26,8 +26,7 @@ public static class AvailableProductGroupViewModelMock
     }};
     
     /// <summary>
-    /// The initial state is passed as a StateInitializer rather than set afterwards, presumably
-    /// because this view model takes its state from the initializer in its constructor.
+    /// The initial state is passed as a StateInitializer rather than set afterwards.
     /// </summary>
     public static AvailableProductGroupViewModel Installing => new (null, null, null, null, null, new StateInitializer<AvailableProductState>(AvailableProductState.Installing), null, null, null, null)
     {

@@ -190,7 +190,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         #endregion
 
         #region Handlers
-        WeakReferenceMessenger.Default.Register<Messages_ProcessCompleted>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessCompleted>(this, (recipient, message) =>
         {
 
             // A matching process id means the installation belongs to this group's selected
@@ -206,7 +206,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_ProcessFailed>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessFailed>(this, (recipient, message) =>
         {
             if (HasProcessId(message.InstallationProcessId))
             {
@@ -221,7 +221,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // When the started process belongs to one of this group's products, that product is
         // selected before ContinueInstallation. This order matters: SetSelectedProduct only
         // changes the selection while the group is idle, and Installing is not idle.
-        WeakReferenceMessenger.Default.Register<Messages_ProcessStarted>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_ProcessStarted>(this, async (recipient, message) =>
         {
             if (TryGetProductByProcessId(message.InstallationProcessId, out var productModel))
             {
@@ -236,7 +236,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_RegistryChanged>(this, (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_RegistryChanged>(this, (recipient, message) =>
         {
             if (Product == null || message.Product.ProductName != Product.Name || message.Product.MajorVersion != Product.MajorVersion)
             {
@@ -292,7 +292,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // ResetStaredUpWithCustomUriParameters is permitted only from
         // StartedUpWithCustomUriParameters. When no product matches, or the trigger cannot fire,
         // the group leaves that state if it is in it.
-        WeakReferenceMessenger.Default.Register<Messages_AnotherInstanceStartedUpWithCustomUriParameters>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<Messages_AnotherInstanceStartedUpWithCustomUriParameters>(this, async (recipient, message) =>
         {
             if (Products.FirstOrDefault(product => product.Version == message.ProductVersion && product.Name == message.ProductName) is { } productModel
                 && _stateMachine.TryChangeState(AvailableProductTrigger.StaredUpWithCustomUriParameters))

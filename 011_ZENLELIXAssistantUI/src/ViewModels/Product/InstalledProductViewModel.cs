@@ -273,7 +273,7 @@ public partial class InstalledProductViewModel : ProductViewModelBase
         // Installer events arrive for every product. A process id built from this product's Id
         // marks this view's own uninstall or update; any other process for the same name and major
         // version blocks the view until that process completes or fails.
-        WeakReferenceMessenger.Default.Register<ProcessStarted>(this, async (recipent, message) =>
+        WeakReferenceMessenger.Default.Register<ProcessStarted>(this, async (recipient, message) =>
         {
             if (message.InstallationProcessId == _uninstallationProcessId)
             {

@@ -25,14 +25,14 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Product
 
         protected ProductViewModelBase()
         {
-            WeakReferenceMessenger.Default.Register<ThemeChanged>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<ThemeChanged>(this, (recipient, message) =>
             {
                 // Messages can arrive on any thread, so the bound ThemeType is set through the UI
                 // dispatcher.
                 Application.Current.Dispatcher.Invoke(() => ThemeType = message.NewThemeType);
             });
 
-            WeakReferenceMessenger.Default.Register<Progress>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<Progress>(this, (recipient, message) =>
             {
                 // Every product view model receives every Progress message; only the one whose
                 // installation process matches applies it.

@@ -32,13 +32,13 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
             IProductViewModelFactory productViewModelFactory,
             ILogger<AvailableProductsViewModel> logger,
             IStateMachineTracker<ProductsState, ProductsTrigger> stateMachineTracker, 
-            IUserInfoObservableService userInoService)
-            : base(activeClientDiscoveryService, productViewModelFactory, stateMachineTracker, userInoService)
+            IUserInfoObservableService userInfoService)
+            : base(activeClientDiscoveryService, productViewModelFactory, stateMachineTracker, userInfoService)
         {
             _zenlelixProductsService = zenlelixProductsService;
             _productViewModelFactory = productViewModelFactory;
 
-            WeakReferenceMessenger.Default.Register<RegistryChanged>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<RegistryChanged>(this, (recipient, message) =>
             {
                 // A group is identified by product name plus major version, the same key used when
                 // the list is first grouped, so a registry change never adds a second group for an
@@ -73,7 +73,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
                 }
             });
 
-            WeakReferenceMessenger.Default.Register<AvailableProductGroupRemoved>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<AvailableProductGroupRemoved>(this, (recipient, message) =>
             {
                 // Groups are matched by name and major version, not by product id, because one
                 // group can hold several products.
@@ -88,7 +88,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
             });
 
             WeakReferenceMessenger.Default.Register<AvailableProductSelected>(this,
-                (recipent, message) =>
+                (recipient, message) =>
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {

@@ -38,7 +38,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
             _zenlelixProductsService = zenlelixProductsService;
             _productViewModelFactory = productViewModelFactory;
 
-            WeakReferenceMessenger.Default.Register<RegistryChanged>(this, async (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<RegistryChanged>(this, async (recipient, message) =>
             {
                 logger.LogInformation($"Handling {nameof(RegistryChanged)} in {nameof(InstalledProductsViewModel)}, product {message.Product.Id}, isinstalled {message.IsInstalled}");
                 
@@ -99,7 +99,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
                 }
             });
 
-            WeakReferenceMessenger.Default.Register<InstalledProductRemoved>(this, (recipent, message) =>
+            WeakReferenceMessenger.Default.Register<InstalledProductRemoved>(this, (recipient, message) =>
             {
                 // Removal matches by product id only, regardless of installation state.
                 var product = Products.FirstOrDefault(productVm => productVm.Product.Id == message.ProductId);
@@ -110,7 +110,7 @@ namespace ZENLELIX.Assistant.UI.ViewModels.Products
             });
 
             WeakReferenceMessenger.Default.Register<InstalledProductSelected>(this,
-                (recipent, message) =>
+                (recipient, message) =>
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {

@@ -96,7 +96,7 @@ public abstract partial class ProductsViewModelBase<T> : ObservableObject where 
         // A product changing state does not change State here, so Refresh's CanExecute is
         // re-evaluated on this message instead.
         WeakReferenceMessenger.Default.Register<ProductStateChanged>(this,
-            (recipent, message) => { RefreshProductsCommand.NotifyCanExecuteChanged(); });
+            (recipient, message) => { RefreshProductsCommand.NotifyCanExecuteChanged(); });
     }
 
     /// <summary>
