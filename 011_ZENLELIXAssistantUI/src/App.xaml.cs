@@ -90,7 +90,7 @@ public partial class App
         }
 
         // Parse out the validated parameters making them available for the License service
-        if (e.TryGetUriParameter(out string licenseUri, out string licenseUrl))
+        if (e.TryGetUriParameter(out string productName, out string productVersion))
         {
             // Get the startup parameters service and set the parameters
             ICustomUriStartupParametersService startupParametersService =
@@ -99,7 +99,7 @@ public partial class App
             // This is stored before the IPC server starts and before any window is created, so
             // consumers reading the parameters see them from the start.
             startupParametersService.SetParameters(
-                new CustomUriStartupParameters(licenseUri, licenseUrl));
+                new CustomUriStartupParameters(productName, productVersion));
         }
 
         // Start the IPC Server
