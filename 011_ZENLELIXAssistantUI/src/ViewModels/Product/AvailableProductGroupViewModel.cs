@@ -18,13 +18,7 @@ using CommunityToolkit.Mvvm.Messaging.Messages;
 using ZENLELIX.Assistant.UI.Services;
 using ZENLELIX.Assistant.Messaging;
 using FluentResults;
-using Messages_ProcessStarted = ZENLELIX.Assistant.Messaging.Messages.ProcessStarted;
-using Messages_ProcessCompleted = ZENLELIX.Assistant.Messaging.Messages.ProcessCompleted;
-using Messages_ProcessFailed = ZENLELIX.Assistant.Messaging.Messages.ProcessFailed;
-using Messages_RegistryChanged = ZENLELIX.Assistant.Messaging.Messages.RegistryChanged;
-using Messages_AnotherInstanceStartedUpWithCustomUriParameters = ZENLELIX.Assistant.Messaging.Messages.AnotherInstanceStartedUpWithCustomUriParameters;
-using Messages_AvailableProductSelected = ZENLELIX.Assistant.Messaging.Messages.AvailableProductSelected;
-using Messages_ProductStateChanged = ZENLELIX.Assistant.Messaging.Messages.ProductStateChanged;
+using ZENLELIX.Assistant.Messaging.Messages;
 using ZENLELIX.Assistant.UI.Messages;
 
 namespace ZENLELIX.Assistant.UI.ViewModels.Product;
@@ -38,7 +32,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
 
     private readonly IProductInstallerService _productInstallerService;
     private readonly IPublisher<AvailableProductGroupRemoved> _productRemovedPublisher;
-    private readonly IPublisher<Messages_AvailableProductSelected> _availableProductSelectedPublisher;
+    private readonly IPublisher<AvailableProductSelected> _availableProductSelectedPublisher;
     private readonly IProductLauncher _productLauncher;
     private readonly ICustomUriStartupParametersService _customUriStartupParametersService;
     #endregion
@@ -75,14 +69,14 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
     #region Constructor
     public AvailableProductGroupViewModel(IProductInstallerService productInstallerService,
                                           IPublisher<AvailableProductGroupRemoved> productRemovedPublisher,
-                                          IPublisher<Messages_ProductStateChanged> productStateChangedPublisher,
+                                          IPublisher<ProductStateChanged> productStateChangedPublisher,
                                           IProductLauncher productLauncher,
                                           IUserInfoObservableService userInfoService,
                                           IStateInitializer<AvailableProductState> stateInitializer,
                                           IStateMachineTracker<AvailableProductState, AvailableProductTrigger>? stateMachineTracker,
                                           ITelemetryEngine telemetryEngine,
                                           ICustomUriStartupParametersService customUriStartupParametersService,
-                                          IPublisher<Messages_AvailableProductSelected> availableProductSelectedPublisher)
+                                          IPublisher<AvailableProductSelected> availableProductSelectedPublisher)
     {
         _productInstallerService = productInstallerService;
         _productRemovedPublisher = productRemovedPublisher;
@@ -109,7 +103,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             State = transition.Destination;
             _unBlockState = transition.Source;
 
-            await productStateChangedPublisher.PublishAsync(new Messages_ProductStateChanged());
+            await productStateChangedPublisher.PublishAsync(new ProductStateChanged());
         });
 
         _stateMachine.Configure(AvailableProductState.StartedUpWithCustomUriParameters)
@@ -190,7 +184,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         #endregion
 
         #region Handlers
-        WeakReferenceMessenger.Default.Register<Messages_ProcessCompleted>(this, (recipient, message) =>
+        WeakReferenceMessenger.Default.Register<ProcessCompleted>(this, (recipient, message) =>
         {
 
             // A matching process id means the installation belongs to this group's selected
@@ -206,7 +200,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_ProcessFailed>(this, (recipient, message) =>
+        WeakReferenceMessenger.Default.Register<ProcessFailed>(this, (recipient, message) =>
         {
             if (HasProcessId(message.InstallationProcessId))
             {
@@ -221,7 +215,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // When the started process belongs to one of this group's products, that product is
         // selected before ContinueInstallation. This order matters: SetSelectedProduct only
         // changes the selection while the group is idle, and Installing is not idle.
-        WeakReferenceMessenger.Default.Register<Messages_ProcessStarted>(this, async (recipient, message) =>
+        WeakReferenceMessenger.Default.Register<ProcessStarted>(this, async (recipient, message) =>
         {
             if (TryGetProductByProcessId(message.InstallationProcessId, out var productModel))
             {
@@ -236,7 +230,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             }
         });
 
-        WeakReferenceMessenger.Default.Register<Messages_RegistryChanged>(this, (recipient, message) =>
+        WeakReferenceMessenger.Default.Register<RegistryChanged>(this, (recipient, message) =>
         {
             if (Product == null || message.Product.ProductName != Product.Name || message.Product.MajorVersion != Product.MajorVersion)
             {
@@ -292,13 +286,13 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
         // ResetStaredUpWithCustomUriParameters is permitted only from
         // StartedUpWithCustomUriParameters. When no product matches, or the trigger cannot fire,
         // the group leaves that state if it is in it.
-        WeakReferenceMessenger.Default.Register<Messages_AnotherInstanceStartedUpWithCustomUriParameters>(this, async (recipient, message) =>
+        WeakReferenceMessenger.Default.Register<AnotherInstanceStartedUpWithCustomUriParameters>(this, async (recipient, message) =>
         {
             if (Products.FirstOrDefault(product => product.Version == message.ProductVersion && product.Name == message.ProductName) is { } productModel
                 && _stateMachine.TryChangeState(AvailableProductTrigger.StaredUpWithCustomUriParameters))
             {
                 SetSelectedProduct(productModel);
-                await _availableProductSelectedPublisher.PublishAsync(new Messages_AvailableProductSelected(productModel.Id));
+                await _availableProductSelectedPublisher.PublishAsync(new AvailableProductSelected(productModel.Id));
             }
             else
             {
@@ -320,7 +314,7 @@ public partial class AvailableProductGroupViewModel : ProductViewModelBase
             if (_stateMachine.TryChangeState(AvailableProductTrigger.StaredUpWithCustomUriParameters))
             {
                 SetSelectedProduct(productModel);
-                await _availableProductSelectedPublisher.PublishAsync(new Messages_AvailableProductSelected(productModel.Id));
+                await _availableProductSelectedPublisher.PublishAsync(new AvailableProductSelected(productModel.Id));
             }
         }
     }
