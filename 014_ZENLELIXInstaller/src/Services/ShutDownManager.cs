@@ -43,8 +43,6 @@ internal class ShutDownManager : IShutDownManager
             _telemetryEngine.Stop();
             Thread.Sleep(5000);
         };
-
-        _telemetryEngine = telemetryEngine;
     }
 
     public void ShutdownPlanned()
