@@ -76,7 +76,7 @@ public sealed class ProgramRun : IDisposable
 }
 
 /// <summary>
-/// The Assistant's side of the installer pipe: 001's IPC server with subscribers that record what
+/// The Assistant's side of the installer pipe: the IPC server with subscribers that record what
 /// arrives.
 /// </summary>
 public sealed class RecordingIpcServer : IAsyncDisposable
